@@ -1,0 +1,11 @@
+namespace CyviNo.Updater
+{
+    public class UpdaterCommandLineProvider : CommandLineSettingsProviderBase
+    {
+        public UpdaterCommandLineProvider()
+            : base()
+        {
+
+        }
+    }
+}
