@@ -1,5 +1,3 @@
-using CyviNo.Configuration;
-
 namespace CyviNo
 {
     /// <summary>

@@ -18,7 +18,7 @@ namespace CyviNo {
 		public int SeatCount { get; private set; }
 		public int TimeoutDays { get; private set; }
 		public bool IsTrial {
-			get { return (KeyType == KeyTypes.Trial || KeyType == KeyTypes.TrialDeployTimeout || KeyType == KeyTypes.TrialDeployTimeoutAndKillOS); }
+			get { return (KeyType == KeyTypes.TrialNoTimeout || KeyType == KeyTypes.TrialDeployTimeout || KeyType == KeyTypes.TrialDeployTimeoutAndKillOS); }
 		}
 		public KeyTypes KeyType { get; private set; }
 		public KeySubTypes KeySubType { get; private set; }

@@ -140,10 +140,10 @@ namespace CyviNo {
 			msvc140Process.WaitForExit();
 			if(msvc140Process.ExitCode != 0 && msvc140Process.ExitCode != 1603 && msvc140Process.ExitCode != 1638) {
 				MessageBox.Show(string.Format("Installation of Microsoft Visual C++ Runtime 2015 failed.\n\nError Code: {0}", msvc140Process.ExitCode), "Universal Imaging Utility", MessageBoxButtons.OK);
-				File.Delete(resourcesDownloadPath);
+				System.IO.File.Delete(resourcesDownloadPath);
 				return false;
 			}
-			File.Delete(resourcesDownloadPath);
+			System.IO.File.Delete(resourcesDownloadPath);
 			return true;
 		}
 		
@@ -284,14 +284,14 @@ namespace CyviNo {
 			try {
 				using (Stream resStream = srcAssembly.GetManifestResourceStream(resEmbeddedName)) {
 
-					if (!Directory.GetParent(destinationPath).Exists)
-						Directory.CreateDirectory(Directory.GetParent(destinationPath).FullName);
+					if (!System.IO.Directory.GetParent(destinationPath).Exists)
+						System.IO.Directory.CreateDirectory(System.IO.Directory.GetParent(destinationPath).FullName);
 
 					// We check to make sure the source size is equal to the destination size without re-extracted files.
-					if (File.Exists(destinationPath) && new FileInfo(destinationPath).Length == resStream.Length)
+					if (System.IO.File.Exists(destinationPath) && new FileInfo(destinationPath).Length == resStream.Length)
 						return true;
 
-					using (Stream extractStream = File.Open(destinationPath, FileMode.Create)) {
+					using (Stream extractStream = System.IO.File.Open(destinationPath, FileMode.Create)) {
 						resStream.CopyTo(extractStream);
 					}
 					return true;

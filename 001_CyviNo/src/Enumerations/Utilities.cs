@@ -7,7 +7,7 @@ namespace CyviNo.Enumerations
 {
     public static class Utilities
     {
-        public static string GetDescription(Enum value)
+        public static string GetDescription(this Enum value)
         {
             // A member with no DescriptionAttribute falls back to the name; a combined flags value
             // matches no member, so GetMember is empty and the name returned.

@@ -33,6 +33,12 @@ namespace CyviNo.Shell
         }
 
         /// <summary>
+        /// The shell's TaskbarList COM class; creating it gives the object behind ITaskbarList3.
+        /// </summary>
+        [ComImport, Guid("56fdf344-fd6d-11d0-958a-006097c9a090"), ClassInterface(ClassInterfaceType.None)]
+        private class CTaskbarList { }
+
+        /// <summary>
         /// COM calls methods by slot, so this order, including the inherited base methods, must not
         /// change.
         /// </summary>
