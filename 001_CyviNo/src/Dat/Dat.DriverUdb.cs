@@ -6,8 +6,6 @@ using System.Data;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Collections.Generic;
-using CyviNo.Ds;
-using OS = CyviNo.Ds.OS;
 
 namespace CyviNo.Dat
 {
@@ -492,13 +490,13 @@ namespace CyviNo.Dat
 				{
 					int major = rs.GetInt32(1);
 					int minor = rs.GetInt32(2);
-					Ds.OS.PlatformType platType = CyviNo.Ds.OS.PlatformTypeFromString(rs.GetString(3));
+					OS.PlatformType platType = CyviNo.OS.PlatformTypeFromString(rs.GetString(3));
 					// Rows are matched on major, minor and platform only. An empty in-use list
 					// therefore removes every operating system row.
 					var query = from o in inUseOsList
 									where (o.Major == major) && (o.Minor == minor) && (o.Platform == platType)
 									select o;
-					Ds.OperatingSystemGroup grp = query.FirstOrDefault();
+					OperatingSystemGroup grp = query.FirstOrDefault();
 					if (grp == null)
 					{
 						// The feature level is checked only when a row actually has to be deleted,
@@ -885,12 +883,12 @@ namespace CyviNo.Dat
 				SqlCeParameter pArch = new System.Data.SqlServerCe.SqlCeParameter("@arch", SqlDbType.NVarChar, 50);
 				pArch.IsNullable = false;
 				cmd.Parameters.Add(pArch);
-				SqlCeParameter pName = new System.Data.SqlServerCe.SqlCeParameter("@Name", SqlDbType.NVarChar, 50);
+				SqlCeParameter pName = new System.Data.SqlServerCe.SqlCeParameter("@name", SqlDbType.NVarChar, 50);
 				pName.IsNullable = false;
 				cmd.Parameters.Add(pName);
 				// The insert is prepared once and only its parameter values change per row.
 				cmd.Prepare();
-				List<Ds.OperatingSystemGroup> installableOs = GetInUseOperatingSystems();
+				List<OperatingSystemGroup> installableOs = GetInUseOperatingSystems();
 
 				while (dr.Read())
 				{
