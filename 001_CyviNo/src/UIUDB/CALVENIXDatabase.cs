@@ -785,7 +785,7 @@ namespace CyviNo.UIUDB
             {
                 // Each relative path stored in SupportFiles is resolved under the given root
                 // folder, and the whole file is read into memory at once before it is inserted.
-                var data = File.ReadAllBytes(Path.Combine(path, item.relativeFilePath));
+                var data = System.IO.File.ReadAllBytes(Path.Combine(path, item.relativeFilePath));
                 AddRow_SupportFileData(item.id, ref data);
                 // The counter is incremented before it is reported, so progress runs from 1 to
                 // count; for 250 files the last report is 250 of 250.
