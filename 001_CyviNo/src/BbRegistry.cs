@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using Microsoft.Win32;
 
@@ -54,5 +55,33 @@ namespace CyviNo
         // The step's default in Actions.xml (CALVENIX_SignedDriversOnly) is true, and so is this.
         public bool SignedDriversOnly { get { return GetBool("SignedDriversOnly", true); } set { SetValue("SignedDriversOnly", value, "SignedDriversOnly"); } }
         public bool Multithreaded { get { return GetBool("Multithreaded", true); } set { SetValue("Multithreaded", value, "Multithreaded"); } }
+
+        /// <summary>
+        /// The repositories this PC references, by label: { path, domain\user, password }, each
+        /// kept as one multi-string value of the "Repositories" subkey, named by its label.
+        /// </summary>
+        public Dictionary<string, string[]> GetRepositoryReferences()
+        {
+            var references = new Dictionary<string, string[]>();
+            using (RegistryKey repositories = Key_CALVENIX5.CreateSubKey("Repositories"))
+                foreach (string label in repositories.GetValueNames())
+                    if (repositories.GetValue(label) is string[] reference && reference.Length == 3)
+                        references[label] = reference;
+            return references;
+        }
+
+        public void SetRepositoryReference(string label, string path, string domainUser, string password)
+        {
+            using (RegistryKey repositories = Key_CALVENIX5.CreateSubKey("Repositories"))
+                repositories.SetValue(label, new[] { path ?? string.Empty, domainUser ?? string.Empty, password ?? string.Empty }, RegistryValueKind.MultiString);
+            NotifyPropertyChanged("Repositories");
+        }
+
+        public void RemoveRepositoryReference(string label)
+        {
+            using (RegistryKey repositories = Key_CALVENIX5.CreateSubKey("Repositories"))
+                repositories.DeleteValue(label, false);
+            NotifyPropertyChanged("Repositories");
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace CyviNo.IO
         /// <summary>
         /// 1536 gives "1.50 KB"; sizes under 1 KB stay in bytes.
         /// </summary>
-        public static string CalculateBytesSuffix(long bytes)
+        public static string CalculateBytesSuffix(double bytes)
         {
             double value = bytes;
             int suffix = 0;

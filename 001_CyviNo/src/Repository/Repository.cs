@@ -303,6 +303,7 @@ namespace CyviNo.Repository
             countsSizes = CyviNo.IO.Directory.CountFilesSizeDirectories(DirectoryInfo_Repository.FullName, false, new Progress<Tuple<long, long, long>>((value) => progress?.Report(value)), token);
             Count_DriverFiles = countsSizes.Item1;
             Size_Drivers = countsSizes.Item3;
+            LogRepositoryDetails();
             return countsSizes;
         }
         public void Analyze_Databases_Metadata()
@@ -328,8 +329,8 @@ namespace CyviNo.Repository
                 ReportProgress(System.Threading.Interlocked.Increment(ref count), Databases.Count, false, "Analyzing Database(s) Metadata... " + Misc.FormatProgress(count, Databases.Count));
             });
 
-            // Sort the Databases collection ascending or descending based on the Databases version.
-            Databases.OrderByDescending(database => database.Version);
+            // Sort the Databases collection newest first, so Databases_Cleanup keeps the three latest.
+            Databases.Sort((a, b) => Comparer<Version>.Default.Compare(b.Version, a.Version));
         }
         public void Analyze_Databases_Drivers()
         {
@@ -388,7 +389,7 @@ namespace CyviNo.Repository
                 Log.Write($"Domain\\User Account:\t{(!string.IsNullOrEmpty(DomainUser) ? $"{DomainUser}" : "None")}");
                 Log.Write($"Password:\t\t{(!string.IsNullOrEmpty(Password) ? $"{new string('•', Password.Length)}" : "None")}");
                 Log.Write($"Files:\t\t\t{Count_RepositoryFiles.ToString("N0")}");
-                Log.Write($"Size:\t\t\t{Utilities.CalculateBytesSuffix(Size_Repository)}");
+                Log.Write($"Size:\t\t\t{CyviNo.IO.Utilities.CalculateBytesSuffix(Size_Repository)}");
                 Log.Write();
 
                 Log.WriteSectionHeader("Settings:");
