@@ -37,8 +37,8 @@ namespace UIUSMS.MDT
                 Controls.Find("bannerPicture", true).FirstOrDefault().Visible = false;
             } catch(Exception) { }
 
-            txtParentActionType.Text = Resources.ActionCategoryCALVENIX;
-            if (string.IsNullOrEmpty(txtParentActionDescription.Text)) txtParentActionDescription.Text = Resources.DeploymentConfigurationDescriptionText;
+            txtParentActionType.Text = Properties.Resources.ActionCategoryCALVENIX;
+            if (string.IsNullOrEmpty(txtParentActionDescription.Text)) txtParentActionDescription.Text = Properties.Resources.DeploymentConfigurationDescriptionText;
             
             txtParentActionName.TextChanged += BaseControl_TextChanged;
             txtParentActionDescription.TextChanged += BaseControl_TextChanged;

@@ -1,0 +1,32 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace CALVENIX.Tests
+{
+    /// <summary>
+    /// Acts on the next modal window (a dialog or a message box) once it shows, as a user would,
+    /// so that a test can go through code that opens one.
+    /// </summary>
+    public static class UiDriver
+    {
+        public static void OnNextModal(Action<Form> act)
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                if (form == null) return;
+                timer.Stop();
+                timer.Dispose();
+                act(form);
+            };
+            timer.Start();
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+    }
+}
