@@ -1,5 +1,4 @@
 using Microsoft.ConfigurationManagement.AdminConsole;
-using Microsoft.ConfigurationManagement.AdminConsole.Common;
 using Microsoft.ConfigurationManagement.AdminConsole.TaskSequenceEditor;
 
 using System;

@@ -1,6 +1,5 @@
 using Microsoft.ConfigurationManagement.AdminConsole;
 using Microsoft.ConfigurationManagement.AdminConsole.TaskSequenceEditor;
-using Microsoft.ConfigurationManagement.ManagementProvider;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
