@@ -56,6 +56,13 @@ namespace CyviNo
         public bool SignedDriversOnly { get { return GetBool("SignedDriversOnly", true); } set { SetValue("SignedDriversOnly", value, "SignedDriversOnly"); } }
         public bool Multithreaded { get { return GetBool("Multithreaded", true); } set { SetValue("Multithreaded", value, "Multithreaded"); } }
 
+        // The blob containers updates come from: each its address with its shared access
+        // signature, as CALVENIXBlobManager's SAS_ fields hold them. Empty leaves those as built.
+        public string BlobSAS_CALVENIX { get { return GetString("BlobSAS_CALVENIX"); } set { SetValue("BlobSAS_CALVENIX", value, "BlobSAS_CALVENIX"); } }
+        public string BlobSAS_DRIVERUDBS { get { return GetString("BlobSAS_DRIVERUDBS"); } set { SetValue("BlobSAS_DRIVERUDBS", value, "BlobSAS_DRIVERUDBS"); } }
+        public string BlobSAS_DRIVERFILES { get { return GetString("BlobSAS_DRIVERFILES"); } set { SetValue("BlobSAS_DRIVERFILES", value, "BlobSAS_DRIVERFILES"); } }
+        public string BlobSAS_PUBLIC { get { return GetString("BlobSAS_PUBLIC"); } set { SetValue("BlobSAS_PUBLIC", value, "BlobSAS_PUBLIC"); } }
+
         /// <summary>
         /// The repositories this PC references, by label: { path, domain\user, password }, each
         /// kept as one multi-string value of the "Repositories" subkey, named by its label.
