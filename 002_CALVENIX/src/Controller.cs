@@ -125,6 +125,11 @@ namespace CALVENIX
             }
         }
 
+        /// <summary>
+        /// The password of .imp repository archives (Import), from the program's settings.
+        /// </summary>
+        public static string IMPPassword { get { return Instance.CALVENIX5Registry.IMPPassword; } }
+
         public string ExecutionPath { get { return Assembly.GetExecutingAssembly().Location; } }
 
         public string Version

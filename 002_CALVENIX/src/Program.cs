@@ -63,7 +63,7 @@ namespace CALVENIX
         static void Run()
         {
             // Stop windows from showing a prompt saying "please insert disk x" or "device ejected"
-            Win32.Kernel32.SetErrorMode(Win32.Kernel32.ErrorModes.SEM_FAILCRITICALERRORS);
+            CyviNo.Win32.Kernel32.SetErrorMode(CyviNo.Win32.Kernel32.ErrorModes.SEM_FAILCRITICALERRORS);
             // These are loaded before Controller.Instance, whose DISM, repository and storage code
             // needs them.
             Resources.LoadMicrosoftDismApi();

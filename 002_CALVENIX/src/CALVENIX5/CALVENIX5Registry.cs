@@ -381,6 +381,18 @@ namespace CALVENIX5
             }
         }
 
+        // Import: the password of .imp repository archives
+        public string IMPPassword
+        {
+            get { return (string)Key_CALVENIX5.GetValue("IMPPassword", string.Empty); }
+            set
+            {
+                if (value == null) { return; }
+                Key_CALVENIX5.SetValue("IMPPassword", value);
+                NotifyPropertyChanged("IMPPassword");
+            }
+        }
+
         /// <summary>
         /// CreateSubKey opens each subkey if it exists and creates it otherwise. The keys are
         /// therefore present and writable once the constructor returns, and every property relies

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using System.Windows.Forms;
 
-using UI;
+using static CALVENIX.UI;
 
 namespace CALVENIX.Controls {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Threading;
 
 using CyviNo.Log;
 using CyviNo.IO;
-using CyviNo.DISM;
 using CyviNo.Delegates;
 using CyviNo.Interfaces;
 

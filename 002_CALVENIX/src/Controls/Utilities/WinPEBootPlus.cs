@@ -389,7 +389,7 @@ namespace CALVENIX.Controls.Utilities
             {
                 Controller.ReportProgress(0, 0, true, "Retrieving DriverStore drivers...");
                 DismDriverPackageCollection originalDrivers = null;
-                wim.GetDrivers(false, out originalDrivers);
+                wim.GetDrivers(false, ref originalDrivers);
 
                 Controller.ReportProgress(0, 0, true, "Clearing DriverStore drivers...");
                 wim.RemoveDrivers(originalDrivers, Controller.CancellationTokenSource.Token);
