@@ -67,8 +67,9 @@ namespace CALVENIX.Tests
         public void BbRegistry_ValuesAreSeenByANewInstance()
         {
             _ = TestEnvironment.Root;
-            using (var registry = new BbRegistry())
+            // Not disposed: under Mono, closing a key closes it for every instance of that path.
             {
+                var registry = new BbRegistry();
                 var changed = new List<string>();
                 registry.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
                 registry.RepositoryPath = @"\\server\share";
@@ -76,8 +77,8 @@ namespace CALVENIX.Tests
                 registry.Beta = true;
                 Assert.Equal(new[] { "RepositoryPath", "SignedDriversOnly", "Beta" }, changed);
             }
-            using (var registry = new BbRegistry())
             {
+                var registry = new BbRegistry();
                 Assert.Equal(@"\\server\share", registry.RepositoryPath);
                 Assert.False(registry.SignedDriversOnly);
                 Assert.True(registry.Beta);

@@ -24,6 +24,13 @@ namespace CALVENIX.Tests
             timer.Start();
         }
 
+        /// <summary>A message box's text (Mono's message box draws it and keeps it in a field).</summary>
+        public static string MessageText(Form box)
+        {
+            var field = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            return field?.GetValue(box) as string ?? box.Text;
+        }
+
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true).Single();

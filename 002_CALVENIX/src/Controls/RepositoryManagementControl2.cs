@@ -460,21 +460,25 @@ namespace CALVENIX.Controls
 
 		private void btnRemove_Click(object sender, EventArgs e)
 		{
+			// The selection is read before the confirmation: under Mono the grid loses it while
+			// the message box disables the window.
+			string label = propertyGrid.SelectedGridItem.Label;
 			if(MessageBox.Show($"Are you sure you'd like to remove this CALVENIX Repository?\r\n\r\nRemoving this Repository only removes the reference to it on this PC; it does not delete the Repository.", $"Remove Repository", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 			{
 				// Passes the grid row's label rather than the Repository object.
-				CyviNo.Repository.RepositoryManager2.Instance.Repository_Remove(propertyGrid.SelectedGridItem.Label);
+				CyviNo.Repository.RepositoryManager2.Instance.Repository_Remove(label);
 			}
 		}
 
 
 		private void btnCleanupDatabases_Click(object sender, EventArgs e)
 		{
+			// The Cleanup button only shows on a DatabaseCollection row, whose parent row is the
+			// Repository. Read before the confirmation, as in btnRemove_Click.
+			CyviNo.Repository.Repository repo = propertyGrid.SelectedGridItem.Parent.Value as CyviNo.Repository.Repository;
 			if(MessageBox.Show($"Are you sure you'd like to clean up the CALVENIX Driver Databases in this CALVENIX Repository?\r\n\r\nThis operation will delete all but the three latest CALVENIX Driver Databases.", $"Cleanup Databases", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 			{
-				// The Cleanup button only shows on a DatabaseCollection row, whose parent row is
-				// the Repository. The dialog text promises the three latest are kept.
-				CyviNo.Repository.Repository repo = propertyGrid.SelectedGridItem.Parent.Value as CyviNo.Repository.Repository;
+				// The dialog text promises the three latest are kept.
 				repo.Databases_Cleanup();
 				// Refreshes the grid so the removed databases disappear from the display.
 				propertyGrid.Refresh();
@@ -483,12 +487,12 @@ namespace CALVENIX.Controls
 
 		private void btnDelete_Click(object sender, EventArgs e)
 		{
+			// Get info about selected Database (before the confirmation, as in btnRemove_Click)
+			// Because there's no ParentParent, we need to get it this way...
+			CyviNo.Repository.Repository repo = propertyGrid.SelectedGridItem.Parent.Parent.Value as CyviNo.Repository.Repository;
+			CyviNo.Repository.Database database = propertyGrid.SelectedGridItem.Value as CyviNo.Repository.Database;
 			if(MessageBox.Show($"Are you sure you'd like to remove this CALVENIX Driver Database?\r\n\r\nRemoving this Database will permanently delete it from this CALVENIX Repository.", $"Remove Database", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 			{
-				// Get info about selected Database
-				// Because there's no ParentParent, we need to get it this way...
-				CyviNo.Repository.Repository repo = propertyGrid.SelectedGridItem.Parent.Parent.Value as CyviNo.Repository.Repository;
-				CyviNo.Repository.Database database = propertyGrid.SelectedGridItem.Value as CyviNo.Repository.Database;
 
 				// Delete the selected Database
 				repo.Databases_Remove(database);
