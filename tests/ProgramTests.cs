@@ -68,6 +68,22 @@ namespace CALVENIX.Tests
         }
 
         [Fact]
+        public void Start_LoadsTheAssembliesEmbeddedInCyviNo()
+        {
+            // As Program.Run does before the main window or the console.
+            CyviNo.Win32.Kernel32.SetErrorMode(CyviNo.Win32.Kernel32.ErrorModes.SEM_FAILCRITICALERRORS);
+            CyviNo.Resources.LoadMicrosoftDismApi();
+            CyviNo.Resources.ExtractLoadSQLCE40();
+            CyviNo.Resources.LoadWindowsAzureStorage();
+            CyviNo.Resources.LoadDotNetZip();
+            var loaded = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name).ToList();
+            Assert.Contains("Microsoft.Dism", loaded);
+            Assert.Contains("System.Data.SqlServerCe", loaded);
+            Assert.Contains("Microsoft.WindowsAzure.Storage", loaded);
+            Assert.Contains("DotNetZip", loaded);
+        }
+
+        [Fact]
         public void MainWindow_OpensWithBothScreensAndShowsProgress()
         {
             using (var main = new CALVENIX.Forms.MainForm())
