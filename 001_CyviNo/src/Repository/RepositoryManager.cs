@@ -88,7 +88,8 @@ namespace CyviNo.Repository
         public bool GetWinPECriticalDeviceDrivers(DriverUdb udb, List<OperatingSystemGroup> osGroups, string destination)
         {
             bool result = true;
-            var drivers = udb.GetDriversByClass(winPECriticalDeviceClasses, osGroups);
+            // DriverUdb reads no operating systems as all of them; here none means no drivers.
+            var drivers = osGroups.Count == 0 ? new List<DriverUdb.QueryResult>() : udb.GetDriversByClass(winPECriticalDeviceClasses, osGroups);
             int count = 0;
             foreach (var driver in drivers)
             {
