@@ -21,14 +21,12 @@ namespace CyviNo.Dat
 
 		public string Filepath { get; private set; }
 		public bool IsTrial { get; private set; }
-		public string UdbType { get; private set; }
 		protected SqlCeConnection DbConnection { get; private set; }
 
 		protected SqlCeUdb(string filepath, string password, bool isTrial, string udbType)
 		{
 			Filepath = filepath;
 			IsTrial = isTrial;
-			UdbType = udbType;
 			DbConnection = new SqlCeConnection(string.Format("Data Source={0};Password={1}", filepath, password));
 		}
 

@@ -8,7 +8,6 @@ using CyviNo.Azure;
 using CyviNo.Cryptography;
 using CyviNo.Dat;
 using CyviNo.Enumerations;
-using CyviNo.Enumerations.Platforms;
 using CyviNo.Log;
 using CyviNo.UI;
 using Microsoft.WindowsAzure.Storage.Blob;
