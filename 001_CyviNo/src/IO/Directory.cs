@@ -16,17 +16,19 @@ namespace CyviNo.IO
             var option = recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
             var root = new DirectoryInfo(path);
 
-            foreach (var directory in root.EnumerateDirectories("*", option))
+            foreach (var entry in root.EnumerateFileSystemInfos("*", option))
             {
                 token.ThrowIfCancellationRequested();
-                directories++;
-            }
-            foreach (var file in root.EnumerateFiles("*", option))
-            {
-                token.ThrowIfCancellationRequested();
-                files++;
-                size += file.Length;
-                progress?.Report(Tuple.Create(files, directories, size));
+                if (entry is FileInfo file)
+                {
+                    files++;
+                    size += file.Length;
+                    progress?.Report(Tuple.Create(files, directories, size));
+                }
+                else
+                {
+                    directories++;
+                }
             }
 
             var result = Tuple.Create(files, directories, size);

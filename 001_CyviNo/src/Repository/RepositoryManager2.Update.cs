@@ -111,7 +111,8 @@ namespace CyviNo.Repository
             CloudBlockBlob blob = repository.UIUBM.UDB_GetLatestBlob(channel);
             if (blob == null) return;
             Version latest = repository.UIUBM.GetBlobVersion(blob);
-            Version newest = repository.Databases.Select(d => d.Version).Where(v => v != null).DefaultIfEmpty().Max();
+            // Databases is sorted newest first.
+            Version newest = repository.Databases.FirstOrDefault()?.Version;
             if (newest != null && (latest == null || latest <= newest)) return;
 
             string name = blob.Name.Substring(blob.Name.LastIndexOf('/') + 1);
@@ -135,15 +136,17 @@ namespace CyviNo.Repository
                 rows = udb.GetFileRows() ?? new List<UdbRow>();
 
             string root = repository.DirectoryInfo_Root.FullName;
-            var missing = rows.Where(row => !System.IO.File.Exists(Path.Combine(root, row.PathFromRepositoryRoot.Replace('\\', Path.DirectorySeparatorChar)))).ToList();
+            var missing = rows.Select(row => new { row, target = Path.Combine(root, row.PathFromRepositoryRoot.Replace('\\', Path.DirectorySeparatorChar)) })
+                .Where(file => !System.IO.File.Exists(file.target)).ToList();
             repository.UIUBM.InitializeContainerBySharedAccountSignature(CALVENIXBlobManager.SAS_DRIVERFILES);
             CloudBlobContainer container = repository.UIUBM.Container;
 
             int count = 0, failed = 0;
             var options = new ParallelOptions { CancellationToken = token, MaxDegreeOfParallelism = (BbRegistry?.Multithreaded ?? true) ? -1 : 1 };
-            Parallel.ForEach(missing, options, row =>
+            Parallel.ForEach(missing, options, file =>
             {
-                string target = Path.Combine(root, row.PathFromRepositoryRoot.Replace('\\', Path.DirectorySeparatorChar));
+                UdbRow row = file.row;
+                string target = file.target;
                 string download = target + ".download";
                 try
                 {
