@@ -82,7 +82,7 @@ namespace CALVENIX.Tests
                 window.Controls.Add(page);
                 UiDriver.OnNextModal(box => { message = box.Controls.OfType<Label>().FirstOrDefault()?.Text ?? box.Text; box.Close(); });
                 window.Show();
-                for (int i = 0; i < 100 && message == null; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                UiDriver.WaitFor(() => message != null, 2000);
                 Assert.Equal("Unknown", UiDriver.Find<Label>(page, "labelOrganization").Text);
                 Assert.Equal("Unknown", UiDriver.Find<Label>(page, "labelLicenseID").Text);
                 Assert.False(UiDriver.Find<Button>(page, "buttonDeploymentSettings").Enabled);

@@ -30,20 +30,14 @@ namespace CALVENIX.Tests
             foreach (var label in Controller.Instance.BbRegistry.GetRepositoryReferences().Keys) RepositoryManager2.Instance.Repository_Remove(label);
         }
 
-        /// <summary>
-        /// The screens subscribe to the shared Controller and RepositoryManager2 for the program's
-        /// life; each test's screens are gone after it, so their handlers go too.
-        /// </summary>
         public void Dispose()
         {
-            foreach (var shared in new object[] { Controller.Instance, RepositoryManager2.Instance })
-                shared.GetType().GetField("PropertyChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(shared, null);
+            UiDriver.ForgetScreens(Controller.Instance, RepositoryManager2.Instance);
         }
 
         private static void WaitFor(Func<bool> done)
         {
-            for (int i = 0; i < 500 && !done(); i++) { Application.DoEvents(); Thread.Sleep(10); }
-            Assert.True(done());
+            Assert.True(UiDriver.WaitFor(done, 5000));
         }
 
         private static GridItem Row(PropertyGrid grid, Func<GridItem, bool> match)

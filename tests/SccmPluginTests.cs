@@ -8,11 +8,6 @@ namespace CALVENIX.Tests
 {
     public class SccmPluginTests
     {
-        private static void WaitFor(System.Func<bool> done)
-        {
-            for (int i = 0; i < 100 && !done(); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-        }
-
         [Fact]
         public void Page_HeaderEditsReachThePropertiesAndDeploymentSettingsCompletesIt()
         {
@@ -62,7 +57,7 @@ namespace CALVENIX.Tests
                 window.Controls.Add(page);
                 UiDriver.OnNextModal(box => { message = box.Text; box.Close(); });
                 window.Show();
-                WaitFor(() => message != null);
+                UiDriver.WaitFor(() => message != null, 2000);
                 Assert.Equal("Unknown", UiDriver.Find<Label>(page, "labelOrganization").Text);
                 Assert.Equal("Unknown", UiDriver.Find<Label>(page, "labelLicenseID").Text);
                 Assert.False(UiDriver.Find<Button>(page, "buttonDeploymentSettings").Enabled);

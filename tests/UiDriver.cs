@@ -24,6 +24,27 @@ namespace CALVENIX.Tests
             timer.Start();
         }
 
+        /// <summary>Pumps the window messages until done holds or the time is up; returns done.</summary>
+        public static bool WaitFor(Func<bool> done, int milliseconds)
+        {
+            for (int waited = 0; waited < milliseconds && !done(); waited += 10)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        /// <summary>
+        /// The screens subscribe to the shared Controller and RepositoryManager2 for the program's
+        /// life; once a test's screens are gone, their handlers go too.
+        /// </summary>
+        public static void ForgetScreens(params object[] shared)
+        {
+            foreach (var instance in shared)
+                instance.GetType().GetField("PropertyChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(instance, null);
+        }
+
         /// <summary>A message box's text (Mono's message box draws it and keeps it in a field).</summary>
         public static string MessageText(Form box)
         {

@@ -31,7 +31,7 @@ namespace CALVENIX.Tests
         public void Dispose()
         {
             Controller.ProgressChanged -= Record;
-            Controller.GetType().GetField("PropertyChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(Controller, null);
+            UiDriver.ForgetScreens(Controller);
         }
 
         private void Record(long current, long total, bool indeterminate, string message) { lock (messages) messages.Add(message); }
@@ -93,8 +93,7 @@ INSERT INTO DriverSupportFiles (DriverId, SupportFileId, IntraDriverPkgPath) VAL
                 UiDriver.Find<CheckBox>(screen, "checkBoxClearDriverStore").Checked = clearDriverStore;
                 start.PerformClick();
                 whileRunning?.Invoke(screen);
-                for (int i = 0; i < 3000 && Controller.IsBusy; i++) { Application.DoEvents(); Thread.Sleep(10); }
-                Assert.False(Controller.IsBusy);
+                Assert.True(UiDriver.WaitFor(() => !Controller.IsBusy, 30000));
             }
             Assert.Empty(Directory.GetDirectories(CyviNo.IO.CALVENIXPath.AppDataLocalTemp, "WIM*"));
             return Wimlib($"dir \"{wim}\" 1").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).ToArray();
