@@ -64,6 +64,19 @@ namespace CALVENIX.Tests
         }
 
         [Fact]
+        public void AReferenceWithoutCredentials_IsAnalyzedAfterInitialize()
+        {
+            var manager = Manager;
+            manager.BbRegistry.SetRepositoryReference("Attic", TestRepository.Create(1), string.Empty, string.Empty);
+            manager.Initialize();
+            var repository = manager.Repositories.Single();
+            manager.Analyze(new List<Repository> { repository }, CancellationToken.None);
+
+            Assert.Null(repository.AccessError);
+            Assert.Equal(1, repository.Count_Databases);
+        }
+
+        [Fact]
         public void Analyze_ReadsRepositoriesAndSkipsAnInaccessibleOne()
         {
             var manager = Manager;

@@ -13,12 +13,12 @@ namespace CALVENIX
         /// </summary>
         public static void SetIsBusyEnabledBinding(Control control)
         {
-            Binding b = new Binding("Enabled", Controller.Instance, "IsBusy", false, DataSourceUpdateMode.OnPropertyChanged);
+            Binding b = new Binding("Enabled", Controller.Instance, "IsBusy", false, DataSourceUpdateMode.Never);
             control.DataBindings.Add(b);
         }
         public static void SetIsBusyDisabledBinding(Control control)
         {
-            Binding b = new Binding("Enabled", Controller.Instance, "IsBusy", false, DataSourceUpdateMode.OnPropertyChanged);
+            Binding b = new Binding("Enabled", Controller.Instance, "IsBusy", false, DataSourceUpdateMode.Never);
             // The Format handler flips the value, so the control is enabled only while the
             // controller is not busy.
             b.Format += (sender, e) => { e.Value = !((bool)e.Value); };

@@ -53,7 +53,7 @@ namespace CyviNo.Repository
         {
             Repositories.Clear();
             foreach (var reference in BbRegistry.GetRepositoryReferences())
-                Repositories.Add(new Repository { Label = reference.Key, Path = reference.Value[0], DomainUser = reference.Value[1], Password = reference.Value[2] });
+                Repositories.Add(new Repository { Label = reference.Key, Path = reference.Value[0], DomainUser = reference.Value[1] ?? string.Empty, Password = reference.Value[2] ?? string.Empty });
         }
 
         /// <summary>

@@ -497,7 +497,7 @@ namespace CALVENIX.WIM
 
 				Log?.Write($"{"Boot Critical:",-30}{(driverPackage.BootCritical ? "Yes" : "No")}" );
 				Log?.Write($"{"Inbox:",-30}{(driverPackage.InBox ? "Yes" : "No")}" );
-				Log?.Write($"{"Version:",-30}{driverPackage.Version.Major}.{driverPackage.Version.Minor}.{driverPackage.Version.Revision}.{driverPackage.Version.Build}" );
+				Log?.Write($"{"Version:",-30}{driverPackage.Version.Major}.{driverPackage.Version.Minor}.{driverPackage.Version.Build}.{driverPackage.Version.Revision}" );
 				Log?.Write();
 			}
 
