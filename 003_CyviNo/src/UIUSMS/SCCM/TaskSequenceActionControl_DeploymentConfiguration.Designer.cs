@@ -5,17 +5,11 @@ using System.Windows.Forms;
 namespace UIUSMS.SCCM
 {
     /// <summary>
-    /// The designer half of the page, as in TaskSequenceActionControl_DeploymentConfiguration_OLD
-    /// (the same page).
+    /// The designer half of the page, laid out as in TaskSequenceActionControl_DeploymentConfiguration_OLD
+    /// (the same page), with only the controls this page's code uses.
     /// </summary>
     partial class TaskSequenceActionControl_DeploymentConfiguration
     {
-        private Label labelLicenseID;
-        private Label label1;
-        private Label labelVersion;
-        private Label label4;
-        private Label labelOrganization;
-        private Label label2;
         private Button buttonDeploymentSettings;
         private PictureBox pictureBox1;
         private TaskSequenceEditorHeaderControl taskSequenceEditorHeaderControl;
@@ -35,12 +29,6 @@ namespace UIUSMS.SCCM
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TaskSequenceActionControl_DeploymentConfiguration));
-            this.labelLicenseID = new System.Windows.Forms.Label();
-            this.label1 = new System.Windows.Forms.Label();
-            this.labelVersion = new System.Windows.Forms.Label();
-            this.label4 = new System.Windows.Forms.Label();
-            this.labelOrganization = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
             this.buttonDeploymentSettings = new System.Windows.Forms.Button();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.taskSequenceEditorHeaderControl = new Microsoft.ConfigurationManagement.AdminConsole.TaskSequenceEditor.TaskSequenceEditorHeaderControl();
@@ -49,60 +37,12 @@ namespace UIUSMS.SCCM
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.SuspendLayout();
             // 
-            // labelLicenseID
-            // 
-            this.labelLicenseID.Location = new System.Drawing.Point(131, 140);
-            this.labelLicenseID.Name = "labelLicenseID";
-            this.labelLicenseID.Size = new System.Drawing.Size(241, 23);
-            this.labelLicenseID.TabIndex = 71;
-            this.labelLicenseID.Text = "XXX";
-            // 
-            // label1
-            // 
-            this.label1.Location = new System.Drawing.Point(3, 140);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(110, 23);
-            this.label1.TabIndex = 70;
-            this.label1.Text = "   License ID:";
-            // 
-            // labelVersion
-            // 
-            this.labelVersion.Location = new System.Drawing.Point(131, 163);
-            this.labelVersion.Name = "labelVersion";
-            this.labelVersion.Size = new System.Drawing.Size(241, 23);
-            this.labelVersion.TabIndex = 69;
-            this.labelVersion.Text = "X.X.X.X";
-            // 
-            // label4
-            // 
-            this.label4.Location = new System.Drawing.Point(3, 163);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(110, 23);
-            this.label4.TabIndex = 68;
-            this.label4.Text = "   Version:";
-            // 
-            // labelOrganization
-            // 
-            this.labelOrganization.Location = new System.Drawing.Point(131, 117);
-            this.labelOrganization.Name = "labelOrganization";
-            this.labelOrganization.Size = new System.Drawing.Size(241, 23);
-            this.labelOrganization.TabIndex = 67;
-            this.labelOrganization.Text = "XXXXXXXX";
-            // 
-            // label2
-            // 
-            this.label2.Location = new System.Drawing.Point(3, 117);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(110, 23);
-            this.label2.TabIndex = 66;
-            this.label2.Text = "   Organization:";
-            // 
             // buttonDeploymentSettings
             // 
             this.buttonDeploymentSettings.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
             | System.Windows.Forms.AnchorStyles.Right)));
             this.buttonDeploymentSettings.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-            this.buttonDeploymentSettings.Location = new System.Drawing.Point(134, 209);
+            this.buttonDeploymentSettings.Location = new System.Drawing.Point(134, 140);
             this.buttonDeploymentSettings.Margin = new System.Windows.Forms.Padding(3, 10, 3, 3);
             this.buttonDeploymentSettings.Name = "buttonDeploymentSettings";
             this.buttonDeploymentSettings.Size = new System.Drawing.Size(229, 23);
@@ -139,7 +79,7 @@ namespace UIUSMS.SCCM
             // 
             // label3
             // 
-            this.label3.Location = new System.Drawing.Point(3, 186);
+            this.label3.Location = new System.Drawing.Point(3, 117);
             this.label3.Name = "label3";
             this.label3.Size = new System.Drawing.Size(110, 23);
             this.label3.TabIndex = 74;
@@ -148,7 +88,7 @@ namespace UIUSMS.SCCM
             // linkLabelSupport
             // 
             this.linkLabelSupport.AutoSize = true;
-            this.linkLabelSupport.Location = new System.Drawing.Point(131, 186);
+            this.linkLabelSupport.Location = new System.Drawing.Point(131, 117);
             this.linkLabelSupport.Name = "linkLabelSupport";
             this.linkLabelSupport.Size = new System.Drawing.Size(114, 13);
             this.linkLabelSupport.TabIndex = 75;
@@ -163,14 +103,8 @@ namespace UIUSMS.SCCM
             this.Controls.Add(this.linkLabelSupport);
             this.Controls.Add(this.label3);
             this.Controls.Add(this.buttonDeploymentSettings);
-            this.Controls.Add(this.label2);
             this.Controls.Add(this.taskSequenceEditorHeaderControl);
             this.Controls.Add(this.pictureBox1);
-            this.Controls.Add(this.labelLicenseID);
-            this.Controls.Add(this.label1);
-            this.Controls.Add(this.labelVersion);
-            this.Controls.Add(this.label4);
-            this.Controls.Add(this.labelOrganization);
             this.Name = "TaskSequenceActionControl_DeploymentConfiguration";
             this.Load += new System.EventHandler(this.CALVENIXTaskSequenceActionControl_Load);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
