@@ -54,72 +54,81 @@ namespace CALVENIX.Tests
         [Fact]
         public void V1Page_AppliesItsSettingsIntoTheCommandLine()
         {
-            var data = StepData("KEY-FROM-THE-TEST");
-            var page = new UIUSMS.MDT.TaskSequenceActionControl_DeploymentConfiguration(data);
-            Assert.True(UiDriver.Find<CheckBox>(page, "checkBoxSignedDriversOnly").Checked);
+            UiDriver.OnUiThread(() =>
+            {
+                var data = StepData("KEY-FROM-THE-TEST");
+                var page = new UIUSMS.MDT.TaskSequenceActionControl_DeploymentConfiguration(data);
+                Assert.True(UiDriver.Find<CheckBox>(page, "checkBoxSignedDriversOnly").Checked);
 
-            // Without a repository path the page is invalid and there is no command line.
-            Assert.False(page.Apply());
-            Assert.Equal(string.Empty, data.Properties["CommandLine"]);
+                // Without a repository path the page is invalid and there is no command line.
+                Assert.False(page.Apply());
+                Assert.Equal(string.Empty, data.Properties["CommandLine"]);
 
-            UiDriver.Find<TextBox>(page, "textBoxCALVENIXRepositoryPath").Text = @"\\server\share";
-            UiDriver.Find<CheckBox>(page, "checkBoxSignedDriversOnly").Checked = false;
-            UiDriver.Find<TextBox>(page, "textBoxAdvancedSwitches").Text = "-debug\r\n–log “x”";
-            Assert.True(page.Apply());
-            Assert.Equal(@"\\server\share", data.Properties["CALVENIX_RepositoryPath"]);
-            Assert.Equal("false", data.Properties["CALVENIX_SignedDriversOnly"]);
-            Assert.Equal(Path.Combine(@"\\server\share", @"%PROCESSOR_ARCHITECTURE%\uiuprep.exe") + " -run -licensekey \"KEY-FROM-THE-TEST\" -debug -log \"x\"", data.Properties["CommandLine"]);
-            Assert.Equal("CALVENIX Deployment Configuration", data.Properties["Name"]);
+                UiDriver.Find<TextBox>(page, "textBoxCALVENIXRepositoryPath").Text = @"\\server\share";
+                UiDriver.Find<CheckBox>(page, "checkBoxSignedDriversOnly").Checked = false;
+                UiDriver.Find<TextBox>(page, "textBoxAdvancedSwitches").Text = "-debug\r\n–log “x”";
+                Assert.True(page.Apply());
+                Assert.Equal(@"\\server\share", data.Properties["CALVENIX_RepositoryPath"]);
+                Assert.Equal("false", data.Properties["CALVENIX_SignedDriversOnly"]);
+                Assert.Equal(Path.Combine(@"\\server\share", @"%PROCESSOR_ARCHITECTURE%\uiuprep.exe") + " -run -licensekey \"KEY-FROM-THE-TEST\" -debug -log \"x\"", data.Properties["CommandLine"]);
+                Assert.Equal("CALVENIX Deployment Configuration", data.Properties["Name"]);
+            });
         }
 
         [Fact]
         public void V2210Page_ShowsUnknownAndDisablesDeploymentSettingsForAnInvalidKey()
         {
-            string message = null;
-            var page = new UIUSMS.MDT.TaskSequenceActionControl_DeploymentConfiguration_v2210(StepData("NOT-A-KEY"));
-            using (var window = new Form())
+            UiDriver.OnUiThread(() =>
             {
-                window.Controls.Add(page);
-                UiDriver.OnNextModal(box => { message = box.Controls.OfType<Label>().FirstOrDefault()?.Text ?? box.Text; box.Close(); });
-                window.Show();
-                UiDriver.WaitFor(() => message != null, 2000);
-                Assert.Equal("Unknown", UiDriver.Find<Label>(page, "labelOrganization").Text);
-                Assert.Equal("Unknown", UiDriver.Find<Label>(page, "labelLicenseID").Text);
-                Assert.False(UiDriver.Find<Button>(page, "buttonDeploymentSettings").Enabled);
-                Assert.False(page.IsDirty);
-            }
-            Assert.NotNull(message);
+                string message = null;
+                var page = new UIUSMS.MDT.TaskSequenceActionControl_DeploymentConfiguration_v2210(StepData("NOT-A-KEY"));
+                using (var window = new Form())
+                {
+                    window.Controls.Add(page);
+                    UiDriver.OnNextModal(box => { message = box.Controls.OfType<Label>().FirstOrDefault()?.Text ?? box.Text; box.Close(); });
+                    window.Show();
+                    UiDriver.WaitFor(() => message != null, 2000);
+                    Assert.Equal("Unknown", UiDriver.Find<Label>(page, "labelOrganization").Text);
+                    Assert.Equal("Unknown", UiDriver.Find<Label>(page, "labelLicenseID").Text);
+                    Assert.False(UiDriver.Find<Button>(page, "buttonDeploymentSettings").Enabled);
+                    Assert.False(page.IsDirty);
+                }
+                Assert.NotNull(message);
+            });
         }
 
         [Fact]
         public void DeploymentSettings_OKStoresTheSettingsAndTheCommandLine()
         {
-            var data = StepData("KEY-FROM-THE-TEST");
-            var page = new TaskSequenceActionControl(data);
-            using (var settings = new UIUSMS.DeploymentSettings(page.PropertyManager))
+            UiDriver.OnUiThread(() =>
             {
-                Assert.Equal("KEY-FROM-THE-TEST", settings.CALVENIX_LicenseKey);
-                UiDriver.OnNextModal(dialog =>
+                var data = StepData("KEY-FROM-THE-TEST");
+                var page = new TaskSequenceActionControl(data);
+                using (var settings = new UIUSMS.DeploymentSettings(page.PropertyManager))
                 {
-                    Assert.True(UiDriver.Find<CheckBox>(dialog, "checkBoxSignedDriversOnly").Checked);
-                    UiDriver.Find<TextBox>(dialog, "textBoxRepositoryPath").Text = @"\\server\share";
-                    UiDriver.Find<TextBox>(dialog, "textBoxAdvancedSwitches").Text = "-debug";
-                    UiDriver.Find<Button>(dialog, "buttonOK").PerformClick();
-                });
-                Assert.Equal(DialogResult.OK, settings.ShowDialog());
-                Assert.Equal(Path.Combine(@"\\server\share", @"%PROCESSOR_ARCHITECTURE%\uiuprep.exe") + " -run -licensekey \"KEY-FROM-THE-TEST\" -signeddriversonly -debug", settings.CommandLine);
-                Assert.Equal(@"\\server\share", page.PropertyManager["CALVENIX_RepositoryPath"].StringValue);
-                Assert.True(page.PropertyManager["CALVENIX_SignedDriversOnly"].BooleanValue);
+                    Assert.Equal("KEY-FROM-THE-TEST", settings.CALVENIX_LicenseKey);
+                    UiDriver.OnNextModal(dialog =>
+                    {
+                        Assert.True(UiDriver.Find<CheckBox>(dialog, "checkBoxSignedDriversOnly").Checked);
+                        UiDriver.Find<TextBox>(dialog, "textBoxRepositoryPath").Text = @"\\server\share";
+                        UiDriver.Find<TextBox>(dialog, "textBoxAdvancedSwitches").Text = "-debug";
+                        UiDriver.Find<Button>(dialog, "buttonOK").PerformClick();
+                    });
+                    Assert.Equal(DialogResult.OK, settings.ShowDialog());
+                    Assert.Equal(Path.Combine(@"\\server\share", @"%PROCESSOR_ARCHITECTURE%\uiuprep.exe") + " -run -licensekey \"KEY-FROM-THE-TEST\" -signeddriversonly -debug", settings.CommandLine);
+                    Assert.Equal(@"\\server\share", page.PropertyManager["CALVENIX_RepositoryPath"].StringValue);
+                    Assert.True(page.PropertyManager["CALVENIX_SignedDriversOnly"].BooleanValue);
 
-                // Emptying the path empties the command line.
-                UiDriver.OnNextModal(dialog =>
-                {
-                    UiDriver.Find<TextBox>(dialog, "textBoxRepositoryPath").Text = string.Empty;
-                    UiDriver.Find<Button>(dialog, "buttonOK").PerformClick();
-                });
-                settings.ShowDialog();
-                Assert.Equal(string.Empty, settings.CommandLine);
-            }
+                    // Emptying the path empties the command line.
+                    UiDriver.OnNextModal(dialog =>
+                    {
+                        UiDriver.Find<TextBox>(dialog, "textBoxRepositoryPath").Text = string.Empty;
+                        UiDriver.Find<Button>(dialog, "buttonOK").PerformClick();
+                    });
+                    settings.ShowDialog();
+                    Assert.Equal(string.Empty, settings.CommandLine);
+                }
+            });
         }
     }
 }

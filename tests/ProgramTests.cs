@@ -80,34 +80,40 @@ namespace CALVENIX.Tests
         [Fact]
         public void MainWindow_OpensWithBothScreensAndShowsProgress()
         {
-            using (var main = new CALVENIX.Forms.MainForm())
+            UiDriver.OnUiThread(() =>
             {
-                main.Show();
-                var tabs = UiDriver.Find<TabControl>(main, "tabs");
-                Assert.IsType<RepositoryManagementControl2>(tabs.TabPages[0].Controls[0]);
-                Assert.IsType<WinPEBootPlus>(tabs.TabPages[1].Controls[0]);
-                Controller.Instance.ReportProgress(1, 4, false, "A step of the test");
-                var status = main.Controls.OfType<StatusStrip>().Single();
-                WaitFor(() => status.Items["statusLabel"].Text == "A step of the test");
-                Assert.Equal(25, ((ToolStripProgressBar)status.Items["progressBar"]).Value);
-            }
+                using (var main = new CALVENIX.Forms.MainForm())
+                {
+                    main.Show();
+                    var tabs = UiDriver.Find<TabControl>(main, "tabs");
+                    Assert.IsType<RepositoryManagementControl2>(tabs.TabPages[0].Controls[0]);
+                    Assert.IsType<WinPEBootPlus>(tabs.TabPages[1].Controls[0]);
+                    Controller.Instance.ReportProgress(1, 4, false, "A step of the test");
+                    var status = main.Controls.OfType<StatusStrip>().Single();
+                    WaitFor(() => status.Items["statusLabel"].Text == "A step of the test");
+                    Assert.Equal(25, ((ToolStripProgressBar)status.Items["progressBar"]).Value);
+                }
+            });
         }
 
         [Fact]
         public void Licensing_RefusesAnInvalidKeyWithLicenseKeysError()
         {
             var texts = new List<string>();
-            using (var main = new CALVENIX.Forms.MainForm())
+            UiDriver.OnUiThread(() =>
             {
-                main.Show();
-                UiDriver.OnNextModal(dialog =>
+                using (var main = new CALVENIX.Forms.MainForm())
                 {
-                    UiDriver.Find<TextBox>(dialog, "textBoxLicenseKey").Text = "0123456789";
-                    Confirm(texts, DialogResult.OK);
-                    dialog.DialogResult = DialogResult.OK;
-                });
-                ((ToolStripMenuItem)main.MainMenuStrip.Items["menuLicensing"]).PerformClick();
-            }
+                    main.Show();
+                    UiDriver.OnNextModal(dialog =>
+                    {
+                        UiDriver.Find<TextBox>(dialog, "textBoxLicenseKey").Text = "0123456789";
+                        Confirm(texts, DialogResult.OK);
+                        dialog.DialogResult = DialogResult.OK;
+                    });
+                    ((ToolStripMenuItem)main.MainMenuStrip.Items["menuLicensing"]).PerformClick();
+                }
+            });
             Assert.Contains(texts, t => t.Contains("License Key length is not sufficient."));
             Assert.NotEqual("0123456789", Controller.Instance.BbRegistry.LicenseKey);
         }
@@ -117,51 +123,54 @@ namespace CALVENIX.Tests
         {
             string path = TestRepository.Create(1, 2, 3, 4);
             var texts = new List<string>();
-            using (var window = new Form())
+            UiDriver.OnUiThread(() =>
             {
-                var screen = new RepositoryManagementControl2();
-                window.Controls.Add(screen);
-                window.Show();
-                var grid = UiDriver.Find<PropertyGrid>(screen, "propertyGrid");
-                Assert.Equal(typeof(RepositoryCollection), grid.SelectedGridItem.PropertyDescriptor.PropertyType);
-
-                UiDriver.OnNextModal(dialog =>
+                using (var window = new Form())
                 {
-                    UiDriver.Find<TextBox>(dialog, "textBoxLabel").Text = "Main";
-                    UiDriver.Find<TextBox>(dialog, "textBoxPath").Text = path;
-                    UiDriver.Find<Button>(dialog, "btnOK").PerformClick();
-                });
-                UiDriver.Find<Button>(screen, "btnAddRepository").PerformClick();
-                Assert.Equal(path, Controller.Instance.BbRegistry.GetRepositoryReferences()["Main"][0]);
+                    var screen = new RepositoryManagementControl2();
+                    window.Controls.Add(screen);
+                    window.Show();
+                    var grid = UiDriver.Find<PropertyGrid>(screen, "propertyGrid");
+                    Assert.Equal(typeof(RepositoryCollection), grid.SelectedGridItem.PropertyDescriptor.PropertyType);
 
-                UiDriver.Find<Button>(screen, "btnAnalyzeAll").PerformClick();
-                WaitFor(() => messages.Contains("Analyzing all Repositories complete."));
-                WaitFor(() => !Controller.Instance.IsBusy);
-                var repository = RepositoryManager2.Instance.Repositories.Single();
-                Assert.Equal(4, repository.Count_Databases);
+                    UiDriver.OnNextModal(dialog =>
+                    {
+                        UiDriver.Find<TextBox>(dialog, "textBoxLabel").Text = "Main";
+                        UiDriver.Find<TextBox>(dialog, "textBoxPath").Text = path;
+                        UiDriver.Find<Button>(dialog, "btnOK").PerformClick();
+                    });
+                    UiDriver.Find<Button>(screen, "btnAddRepository").PerformClick();
+                    Assert.Equal(path, Controller.Instance.BbRegistry.GetRepositoryReferences()["Main"][0]);
 
-                // Update All needs a valid licence key, and none can be made here.
-                Confirm(texts, DialogResult.OK);
-                screen.btnUpdateAll_Click(null, EventArgs.Empty);
-                Assert.Contains(texts, t => t.Contains("The License Key registered on this PC is invalid or has expired."));
+                    UiDriver.Find<Button>(screen, "btnAnalyzeAll").PerformClick();
+                    WaitFor(() => messages.Contains("Analyzing all Repositories complete."));
+                    WaitFor(() => !Controller.Instance.IsBusy);
+                    var repository = RepositoryManager2.Instance.Repositories.Single();
+                    Assert.Equal(4, repository.Count_Databases);
 
-                grid.SelectedGridItem = Row(grid, g => g.Value is DatabaseCollection);
-                Confirm(texts);
-                UiDriver.Find<Button>(screen, "btnCleanupDatabases").PerformClick();
-                Assert.Equal(new[] { "drivers-5.2.udb", "drivers-5.3.udb", "drivers-5.4.udb" }, Directory.GetFiles(Path.Combine(path, "Repository")).Select(Path.GetFileName).OrderBy(n => n));
+                    // Update All needs a valid licence key, and none can be made here.
+                    Confirm(texts, DialogResult.OK);
+                    screen.btnUpdateAll_Click(null, EventArgs.Empty);
+                    Assert.Contains(texts, t => t.Contains("The License Key registered on this PC is invalid or has expired."));
 
-                grid.SelectedGridItem = Row(grid, g => g.Label == "drivers-5.3.udb");
-                Confirm(texts);
-                UiDriver.Find<Button>(screen, "btnDelete").PerformClick();
-                Assert.False(File.Exists(Path.Combine(path, "Repository", "drivers-5.3.udb")));
+                    grid.SelectedGridItem = Row(grid, g => g.Value is DatabaseCollection);
+                    Confirm(texts);
+                    UiDriver.Find<Button>(screen, "btnCleanupDatabases").PerformClick();
+                    Assert.Equal(new[] { "drivers-5.2.udb", "drivers-5.3.udb", "drivers-5.4.udb" }, Directory.GetFiles(Path.Combine(path, "Repository")).Select(Path.GetFileName).OrderBy(n => n));
 
-                grid.SelectedGridItem = Row(grid, g => g.Label == "Main");
-                Confirm(texts);
-                UiDriver.Find<Button>(screen, "btnRemove").PerformClick();
-                Assert.Empty(RepositoryManager2.Instance.Repositories);
-                Assert.False(Controller.Instance.BbRegistry.GetRepositoryReferences().ContainsKey("Main"));
-                Assert.True(Directory.Exists(path));
-            }
+                    grid.SelectedGridItem = Row(grid, g => g.Label == "drivers-5.3.udb");
+                    Confirm(texts);
+                    UiDriver.Find<Button>(screen, "btnDelete").PerformClick();
+                    Assert.False(File.Exists(Path.Combine(path, "Repository", "drivers-5.3.udb")));
+
+                    grid.SelectedGridItem = Row(grid, g => g.Label == "Main");
+                    Confirm(texts);
+                    UiDriver.Find<Button>(screen, "btnRemove").PerformClick();
+                    Assert.Empty(RepositoryManager2.Instance.Repositories);
+                    Assert.False(Controller.Instance.BbRegistry.GetRepositoryReferences().ContainsKey("Main"));
+                    Assert.True(Directory.Exists(path));
+                }
+            });
         }
 
         [Fact]

@@ -41,16 +41,19 @@ namespace CALVENIX.Tests
         {
             var manager = Manager;
             string path = TestRepository.Create();
-            using (var form = new AddRepositoryForm())
+            UiDriver.OnUiThread(() =>
             {
-                form.Show();
-                form.Controls.Find("textBoxLabel", true)[0].Text = "Main";
-                form.Controls.Find("textBoxPath", true)[0].Text = path;
-                form.Controls.Find("textBoxDomainUser", true)[0].Text = "DOMAIN\\admin";
-                form.Controls.Find("textBoxPassword", true)[0].Text = "secret";
-                ((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
-                Assert.Equal(DialogResult.OK, form.DialogResult);
-            }
+                using (var form = new AddRepositoryForm())
+                {
+                    form.Show();
+                    form.Controls.Find("textBoxLabel", true)[0].Text = "Main";
+                    form.Controls.Find("textBoxPath", true)[0].Text = path;
+                    form.Controls.Find("textBoxDomainUser", true)[0].Text = "DOMAIN\\admin";
+                    form.Controls.Find("textBoxPassword", true)[0].Text = "secret";
+                    ((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                }
+            });
 
             manager.Repositories.Clear();
             manager.Initialize();
@@ -157,28 +160,31 @@ namespace CALVENIX.Tests
             var manager = Manager;
             var repository = Add(manager, "Main", TestRepository.Create(1, 2));
             manager.Analyze(new List<Repository> { repository }, CancellationToken.None);
-            using (var form = new Form())
+            UiDriver.OnUiThread(() =>
             {
-                var grid = new PropertyGrid { Dock = DockStyle.Fill };
-                form.Controls.Add(grid);
-                form.Show();
-                grid.SelectedObject = manager;
-                // As RepositoryManagementControl2.OnLoad selects and expands it.
-                var repositories = grid.SelectedGridItem.Parent.GridItems[1];
-                Assert.Equal(typeof(RepositoryCollection), repositories.PropertyDescriptor.PropertyType);
-                repositories.Expanded = true;
-                var repositoryRow = repositories.GridItems.Cast<GridItem>().Single();
-                Assert.Equal("Main", repositoryRow.Label);
-                Assert.Same(repository, repositoryRow.Value);
-                Assert.Equal(typeof(Repository), repositoryRow.PropertyDescriptor.PropertyType);
+                using (var form = new Form())
+                {
+                    var grid = new PropertyGrid { Dock = DockStyle.Fill };
+                    form.Controls.Add(grid);
+                    form.Show();
+                    grid.SelectedObject = manager;
+                    // As RepositoryManagementControl2.OnLoad selects and expands it.
+                    var repositories = grid.SelectedGridItem.Parent.GridItems[1];
+                    Assert.Equal(typeof(RepositoryCollection), repositories.PropertyDescriptor.PropertyType);
+                    repositories.Expanded = true;
+                    var repositoryRow = repositories.GridItems.Cast<GridItem>().Single();
+                    Assert.Equal("Main", repositoryRow.Label);
+                    Assert.Same(repository, repositoryRow.Value);
+                    Assert.Equal(typeof(Repository), repositoryRow.PropertyDescriptor.PropertyType);
 
-                var databases = repositoryRow.GridItems.Cast<GridItem>().Single(g => g.PropertyDescriptor?.PropertyType == typeof(DatabaseCollection));
-                Assert.Same(repository, databases.Parent.Value);
-                var databaseRow = databases.GridItems.Cast<GridItem>().Single(g => g.Label == "drivers-5.2.udb");
-                Assert.Same(repository.Databases[0], databaseRow.Value);
-                Assert.Equal(typeof(Database), databaseRow.PropertyDescriptor.PropertyType);
-                Assert.Same(repository, databaseRow.Parent.Parent.Value);
-            }
+                    var databases = repositoryRow.GridItems.Cast<GridItem>().Single(g => g.PropertyDescriptor?.PropertyType == typeof(DatabaseCollection));
+                    Assert.Same(repository, databases.Parent.Value);
+                    var databaseRow = databases.GridItems.Cast<GridItem>().Single(g => g.Label == "drivers-5.2.udb");
+                    Assert.Same(repository.Databases[0], databaseRow.Value);
+                    Assert.Equal(typeof(Database), databaseRow.PropertyDescriptor.PropertyType);
+                    Assert.Same(repository, databaseRow.Parent.Parent.Value);
+                }
+            });
         }
 
         [Fact]

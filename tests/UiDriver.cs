@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 
 namespace CALVENIX.Tests
@@ -10,6 +12,31 @@ namespace CALVENIX.Tests
     /// </summary>
     public static class UiDriver
     {
+        private static readonly BlockingCollection<Action> UiWork = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            new System.Threading.Thread(() => { foreach (var act in work.GetConsumingEnumerable()) act(); }) { IsBackground = true }.Start();
+            return work;
+        }
+
+        /// <summary>
+        /// Runs a test's windows on one thread for the whole run, as the program has one UI thread:
+        /// Mono's WindowsFormsSynchronizationContext posts every await's continuation to the thread
+        /// that made the first window, while xunit may run the next test on another thread.
+        /// </summary>
+        public static void OnUiThread(Action body)
+        {
+            Exception error = null;
+            using (var done = new System.Threading.ManualResetEventSlim())
+            {
+                UiWork.Add(() => { try { body(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
         public static void OnNextModal(Action<Form> act)
         {
             var timer = new Timer { Interval = 50 };

@@ -81,20 +81,23 @@ INSERT INTO DriverSupportFiles (DriverId, SupportFileId, IntraDriverPkgPath) VAL
             Controller.CALVENIX5Registry.RepositoryPath = repository;
             Controller.CALVENIX5Registry.SignedDriversOnly = signedDriversOnly;
             try { Controller.RepositoryManager.Connect(repository, "", ""); } catch (Exception) { }
-            using (var window = new Form())
+            UiDriver.OnUiThread(() =>
             {
-                var screen = new WinPEBootPlus();
-                window.Controls.Add(screen);
-                window.Show();
-                var start = UiDriver.Find<Button>(screen, "buttonStart");
-                Assert.False(start.Enabled);
-                UiDriver.Find<TextBox>(screen, "textBoxWIMImagePath").Text = wim;
-                Assert.True(start.Enabled);
-                UiDriver.Find<CheckBox>(screen, "checkBoxClearDriverStore").Checked = clearDriverStore;
-                start.PerformClick();
-                whileRunning?.Invoke(screen);
-                Assert.True(UiDriver.WaitFor(() => !Controller.IsBusy, 30000));
-            }
+                using (var window = new Form())
+                {
+                    var screen = new WinPEBootPlus();
+                    window.Controls.Add(screen);
+                    window.Show();
+                    var start = UiDriver.Find<Button>(screen, "buttonStart");
+                    Assert.False(start.Enabled);
+                    UiDriver.Find<TextBox>(screen, "textBoxWIMImagePath").Text = wim;
+                    Assert.True(start.Enabled);
+                    UiDriver.Find<CheckBox>(screen, "checkBoxClearDriverStore").Checked = clearDriverStore;
+                    start.PerformClick();
+                    whileRunning?.Invoke(screen);
+                    Assert.True(UiDriver.WaitFor(() => !Controller.IsBusy, 30000));
+                }
+            });
             Assert.Empty(Directory.GetDirectories(CyviNo.IO.CALVENIXPath.AppDataLocalTemp, "WIM*"));
             return Wimlib($"dir \"{wim}\" 1").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).ToArray();
         }
