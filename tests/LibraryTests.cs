@@ -120,13 +120,16 @@ namespace CALVENIX.Tests
         {
             string folder = TestEnvironment.NewFolder();
             string archive = Path.Combine(folder, "repo.imp");
-            using (var zip = new ZipFile())
-            {
-                zip.Password = "secret";
-                zip.AddEntry("Repository/a.txt", "alpha");
-                zip.AddEntry("AMD64/b.txt", "beta");
-                zip.Save(archive);
-            }
+            // Made with DotNetZip, password "secret": Repository/a.txt ("alpha") and AMD64/b.txt ("beta").
+            // A fixed archive, as ZipCrypto's check byte lets 1 in 256 wrong passwords through to the
+            // data of a newly made one; this one's header check refuses "wrong" for both entries.
+            File.WriteAllBytes(archive, Convert.FromBase64String(
+                "UEsDBBQAAQAIAEwrjl0pnP7gFgAAAAgAAAAQACQAUmVwb3NpdG9yeS9hLnR4dAoAIAAAAAAAAQAYAOx8KamLi90B7HwpqYuL3QFw" +
+                "Pympi4vdAe9wEVjf9CLP+icUFfOOS2JII/W5wrVQSwMEFAABAAgATCuOXYyuyyQVAAAABwAAAAsAJABBTUQ2NC9iLnR4dAoAIAAA" +
+                "AAAAAQAYAOieKamLi90B6J4pqYuL3QHonimpi4vdARMwmCB2/Q9ZGOv4PnQI1tBBDr9tM1BLAQItABQAAQAIAEwrjl0pnP7gFgAA" +
+                "AAgAAAAQACQAAAAAAAAAAAAAAAAAAABSZXBvc2l0b3J5L2EudHh0CgAgAAAAAAABABgA7HwpqYuL3QHsfCmpi4vdAXA/KamLi90B" +
+                "UEsBAi0AFAABAAgATCuOXYyuyyQVAAAABwAAAAsAJAAAAAAAAAAAAAAAaAAAAEFNRDY0L2IudHh0CgAgAAAAAAABABgA6J4pqYuL" +
+                "3QHonimpi4vdAeieKamLi90BUEsFBgAAAAACAAIAvwAAAMoAAAAAAA=="));
             var progress = new List<long>();
             string destination = Path.Combine(folder, "out");
             CyviNo.IO.DotNetZip.ParallelExtract(archive, destination, "secret", CancellationToken.None, (c, t, i, m) => { lock (progress) progress.Add(c); });
