@@ -81,6 +81,7 @@ namespace CALVENIX.Tests
             {
                 var inUse = udb.GetInUseOperatingSystems();
                 Assert.Equal(new[] { "Win8.1", "Win8.1(x64)" }, inUse.Select(o => o.ShortName).OrderBy(n => n));
+                Assert.Contains(OperatingSystemGroup.Win81X64, inUse);
                 Assert.Equal(DatResultCode.NoError, udb.RemoveUnusedOperatingSystems(inUse));
             }
             Assert.Equal(2L, TestUdb.Scalar(path, "SELECT COUNT(*) FROM OperatingSystems"));

@@ -70,7 +70,7 @@ namespace CALVENIX.Tests
                 Assert.True(page.Apply());
                 Assert.Equal(@"\\server\share", data.Properties["CALVENIX_RepositoryPath"]);
                 Assert.Equal("false", data.Properties["CALVENIX_SignedDriversOnly"]);
-                Assert.Equal(Path.Combine(@"\\server\share", @"%PROCESSOR_ARCHITECTURE%\uiuprep.exe") + " -run -licensekey \"KEY-FROM-THE-TEST\" -debug -log \"x\"", data.Properties["CommandLine"]);
+                Assert.Equal("\"" + Path.Combine(@"\\server\share", @"%PROCESSOR_ARCHITECTURE%\uiuprep.exe") + "\" -run -licensekey \"KEY-FROM-THE-TEST\" -debug -log \"x\"", data.Properties["CommandLine"]);
                 Assert.Equal("CALVENIX Deployment Configuration", data.Properties["Name"]);
             });
         }
@@ -115,7 +115,7 @@ namespace CALVENIX.Tests
                         UiDriver.Find<Button>(dialog, "buttonOK").PerformClick();
                     });
                     Assert.Equal(DialogResult.OK, settings.ShowDialog());
-                    Assert.Equal(Path.Combine(@"\\server\share", @"%PROCESSOR_ARCHITECTURE%\uiuprep.exe") + " -run -licensekey \"KEY-FROM-THE-TEST\" -signeddriversonly -debug", settings.CommandLine);
+                    Assert.Equal("\"" + Path.Combine(@"\\server\share", @"%PROCESSOR_ARCHITECTURE%\uiuprep.exe") + "\" -run -licensekey \"KEY-FROM-THE-TEST\" -signeddriversonly -debug", settings.CommandLine);
                     Assert.Equal(@"\\server\share", page.PropertyManager["CALVENIX_RepositoryPath"].StringValue);
                     Assert.True(page.PropertyManager["CALVENIX_SignedDriversOnly"].BooleanValue);
 

@@ -148,6 +148,18 @@ namespace CALVENIX.Tests
                     var repository = RepositoryManager2.Instance.Repositories.Single();
                     Assert.Equal(4, repository.Count_Databases);
 
+                    // Cancel right after the next run starts, before a worker thread takes it up, reaches that run.
+                    using (var busy = new ManualResetEventSlim())
+                    {
+                        int queued = 0, started = 0;
+                        do { ThreadPool.QueueUserWorkItem(_ => { Interlocked.Increment(ref started); busy.Wait(); }); queued++; Thread.Sleep(20); } while (Volatile.Read(ref started) == queued);
+                        UiDriver.Find<Button>(screen, "btnAnalyzeAll").PerformClick();
+                        UiDriver.Find<Button>(screen, "btnCancel").PerformClick();
+                        busy.Set();
+                    }
+                    WaitFor(() => messages.Contains("Analyzing all Repositories cancelled."));
+                    WaitFor(() => !Controller.Instance.IsBusy);
+
                     // Update All needs a valid licence key, and none can be made here.
                     Confirm(texts, DialogResult.OK);
                     screen.btnUpdateAll_Click(null, EventArgs.Empty);

@@ -77,6 +77,11 @@ namespace CALVENIX.Tests
 
             Assert.Null(repository.AccessError);
             Assert.Equal(1, repository.Count_Databases);
+
+            // A repository made without any password at all.
+            var bare = new Repository { Label = "Bare", Path = TestRepository.Create() };
+            bare.CheckAccessibility();
+            Assert.Null(bare.AccessError);
         }
 
         [Fact]
@@ -128,6 +133,20 @@ namespace CALVENIX.Tests
             Assert.Contains("WIN810AMD64=TRUE", lines);
             Assert.Contains("CRCVALIDATION=TRUE", lines);
             Assert.DoesNotContain("LASTEDIT=DOMAIN\\ADMIN,1/2/2024 10:00:00 AM", lines);
+        }
+
+        [Fact]
+        public void AnalyzingAgain_ReadsAnEditedSettingsIniWithoutRewritingIt()
+        {
+            var manager = Manager;
+            var repository = Add(manager, "Main", TestRepository.Create());
+            manager.Analyze(new List<Repository> { repository }, CancellationToken.None);
+            string ini = Path.Combine(repository.Path, "Settings.ini");
+            File.WriteAllText(ini, File.ReadAllText(ini).Replace("WIN810X86=FALSE", "WIN810X86=TRUE"));
+            manager.Analyze(new List<Repository> { repository }, CancellationToken.None);
+
+            Assert.True(repository.Settings.Platforms.WIN810_X86);
+            Assert.Equal("DOMAIN\\ADMIN @ 1/2/2024 10:00:00 AM", repository.Settings.LastEditUser);
         }
 
         [Fact]

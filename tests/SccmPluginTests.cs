@@ -37,7 +37,7 @@ namespace CALVENIX.Tests
                         UiDriver.Find<Button>(dialog, "buttonOK").PerformClick();
                     });
                     UiDriver.Find<Button>(page, "buttonDeploymentSettings").PerformClick();
-                    Assert.EndsWith("uiuprep.exe -run -licensekey \"KEY-FROM-THE-TEST\"", data.Properties["CommandLine"]);
+                    Assert.EndsWith("uiuprep.exe\" -run -licensekey \"KEY-FROM-THE-TEST\"", data.Properties["CommandLine"]);
                     Assert.True(page.IsComplete);
 
                     header.NameText = string.Empty;

@@ -118,6 +118,8 @@ INSERT INTO DriverSupportFiles (DriverId, SupportFileId, IntraDriverPkgPath) VAL
         public void Service_KeepsTheDriverStoreAndSkipsAnUnsignedDriverWhenSignedOnly()
         {
             string[] files = Run(Image(9, 10, 0), Repository(), signedDriversOnly: true, clearDriverStore: false);
+            // The refused unsigned driver fails the run; the signed one is still committed.
+            Assert.Contains("Windows PE Boot+ servicing encountered an error and was unable to complete successfully. Please see the log file for details.", messages);
             Assert.Contains("/Windows/System32/DriverStore/FileRepository/old.inf_oem0/old.inf", files);
             Assert.Contains("/Windows/System32/DriverStore/FileRepository/driver1.inf_oem1/driver1.inf", files);
             Assert.DoesNotContain(files, f => f.Contains("driver2"));
@@ -143,6 +145,18 @@ INSERT INTO DriverSupportFiles (DriverId, SupportFileId, IntraDriverPkgPath) VAL
             string before = Wimlib($"dir \"{wim}\" 1");
             Run(wim, Path.Combine(TestEnvironment.Root, "no such repository"), signedDriversOnly: false, clearDriverStore: true);
             Assert.Contains("Unable to connect to the Repository (check Repository Manager settings.) WinPE Boot+ cannot add drivers to this .WIM image.", messages);
+            Assert.Equal(before, Wimlib($"dir \"{wim}\" 1"));
+        }
+
+        [Fact]
+        public void Service_EndsWithTheErrorWhenTheDatabaseCannotBeRead()
+        {
+            string wim = Image(9, 10, 0);
+            string before = Wimlib($"dir \"{wim}\" 1");
+            string repository = Repository();
+            TestUdb.Exec(Path.Combine(repository, "Repository", "drivers-5.1.udb"), "DROP TABLE DriverSupportFiles");
+            Run(wim, repository, signedDriversOnly: false, clearDriverStore: false);
+            Assert.Contains(messages, m => m.StartsWith("Error servicing Windows PE Media: "));
             Assert.Equal(before, Wimlib($"dir \"{wim}\" 1"));
         }
 

@@ -10,7 +10,7 @@ namespace CyviNo {
 		}
 		public static uint[] ConvertToUInt32Array(byte[] value) {
 			uint[] ints = new uint[value.Length / 4];
-			Buffer.BlockCopy(value, 0, ints, 0, value.Length);
+			Buffer.BlockCopy(value, 0, ints, 0, ints.Length * 4);
 			return ints;
 		}
 		public static byte[] DateToByte(DateTime date) {

@@ -625,18 +625,19 @@ namespace CyviNo
                 // Win 95/98/ME OS - No public API to detect\define. C'est la vie!
                 case PlatformID.Win32Windows:
                     // Checks go from highest minor down, so 4.90 matches Millennium before the
-                    // 4.10 test; any major other than 4 falls to Windows 95.
+                    // 4.10 test; 4.10 from build 2222 is the Second Edition, and anything else
+                    // falls to Windows 95.
                     if (_major == 4 && _minor >= 90)
                     {
                         _versionString = "Windows Millennium Edition";
                         _type = TypeID.OS_WINME;
                     }
-                    else if (_major == 4 && _minor >= 10)
+                    else if (_major == 4 && _minor >= 10 && _build >= 2222)
                     {
                         _versionString = "Windows 98 Second Edition";
                         _type = TypeID.OS_WIN98SE;
                     }
-                    else if (_major == 4 && _minor >= 0)
+                    else if (_major == 4 && _minor >= 10)
                     {
                         _versionString = "Windows 98";
                         _type = TypeID.OS_WIN98;
@@ -660,7 +661,7 @@ namespace CyviNo
                                 if (IsServer)
                                 {
                                     _type = TypeID.OS_WIN2012;
-                                    _versionString = "Windows 2012 R2";
+                                    _versionString = "Windows 2012 R2 ";
                                 }
                                 else
                                 {
@@ -669,7 +670,7 @@ namespace CyviNo
                                 }
                                 // Appends the ProductType enum name, e.g. "Windows 8.1
                                 // Professional"; an unnamed code appears as its number.
-                                _versionString += GetProductType(Major, Minor, ServicePack, _minor).ToString();
+                                _versionString += GetProductType(Major, Minor, ServicePack, 0).ToString();
                             }
                             else if (_minor >= 2)
                             {
@@ -689,7 +690,7 @@ namespace CyviNo
                                         _versionString += "Consumer Preview ";
                                     }
                                 }
-                                _versionString += GetProductType(Major, Minor, ServicePack, _minor).ToString();
+                                _versionString += GetProductType(Major, Minor, ServicePack, 0).ToString();
 
                             }
                             else if (_minor >= 1)
@@ -714,7 +715,7 @@ namespace CyviNo
                                     {
                                         _versionString += "RC ";
                                     }
-                                    _versionString += GetProductType(Major, Minor, ServicePack, _minor).ToString();
+                                    _versionString += GetProductType(Major, Minor, ServicePack, 0).ToString();
                                 }
                             }
                             else
@@ -736,7 +737,8 @@ namespace CyviNo
                             break;
 
                         case 5:
-                            if (_minor >= 2)
+                            // 5.2 on a workstation is XP Professional x64, not a 2003 server.
+                            if (_minor >= 2 && _productType != VerProductType.VER_NT_WORKSTATION)
                             {
                                 _versionString = "Windows 2003 Server";
                                 _type = TypeID.OS_WIN2003;

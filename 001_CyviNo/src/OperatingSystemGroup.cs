@@ -113,6 +113,10 @@ namespace CyviNo {
 			return (String.Format("{0}|{1}|{2}|{3}", Name, Major, Minor, Platform).GetHashCode());
 		}
 
+		public override bool Equals(object obj) {
+			return ((obj is OperatingSystemGroup other) && (other.Name == Name) && (other.Major == Major) && (other.Minor == Minor) && (other.Platform == Platform));
+		}
+
 		public static List<OperatingSystemGroup> GetAllOSGroups() {
 			return (new List<OperatingSystemGroup>() {
 				OperatingSystemGroup.WinXPX86,

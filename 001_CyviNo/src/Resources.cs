@@ -4,6 +4,8 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
@@ -48,7 +50,8 @@ namespace CyviNo {
 			PingReply awsReply, awsEUReply;
 			Uri vcredistUri;
 			String s3USUrlBase, resourcesDownloadPath;
-			bool downloadComplete;
+			ManualResetEvent downloadComplete;
+			Exception downloadError;
 			WebClient webClient;
 			Stopwatch downloadWatch;
 			Process msvc140Process;
@@ -70,7 +73,8 @@ namespace CyviNo {
 			try {
 				awsReply = awsPing.Send(s3USRepoHostName);
 				awsEUReply = awsPing.Send(s3EURepoHostName);
-				if (awsReply.RoundtripTime <= awsEUReply.RoundtripTime) {
+				// A host that did not answer reports a roundtrip time of 0, so only answered pings are compared.
+				if (awsEUReply.Status != IPStatus.Success || (awsReply.Status == IPStatus.Success && awsReply.RoundtripTime <= awsEUReply.RoundtripTime)) {
 					if (callback != null)
 						callback(0, 0, false, "Sourcing file(s) from S3 US.");
 					s3USUrlBase = s3USDownloadUrlBase;
@@ -88,7 +92,8 @@ namespace CyviNo {
 			vcredistUri = new Uri(string.Format(s3USUrlBase + @"MSVC140/vc_redist.x{0}.exe", Environment.Is64BitOperatingSystem ? "64" : "86"));
 			webClient = new WebClient();
 
-			downloadComplete = false;
+			downloadComplete = new ManualResetEvent(false);
+			downloadError = null;
 			downloadWatch = new Stopwatch();
 
 			webClient.DownloadProgressChanged += ((sender, e) => {
@@ -97,19 +102,26 @@ namespace CyviNo {
 			});
 			webClient.DownloadFileCompleted += ((sender, e) => {
 				downloadWatch.Stop();
-				downloadComplete = true;
+				downloadError = e.Error;
+				downloadComplete.Set();
 			});
 			resourcesDownloadPath = Path.Combine(Path.GetTempPath(), "vcredist.exe");
 
 			downloadWatch.Start();
 			try {
-				webClient.DownloadFileAsync(vcredistUri, resourcesDownloadPath);
+				// Started off the calling thread, so the completion event is not posted to a UI thread that waits below.
+				Task.Run(() => webClient.DownloadFileAsync(vcredistUri, resourcesDownloadPath)).GetAwaiter().GetResult();
 			} catch (Exception ex) {
 				if(callback != null)
 					callback(0, 0, false, "Error downloading Visual C++ Redistributable 14.0: " + ex.Message);
 				return false;
 			}
-			while (!downloadComplete);
+			downloadComplete.WaitOne();
+			if (downloadError != null) {
+				if(callback != null)
+					callback(0, 0, false, "Error downloading Visual C++ Redistributable 14.0: " + downloadError.Message);
+				return false;
+			}
 
 			if (Environment.Is64BitOperatingSystem) {
 				if (new FileInfo(resourcesDownloadPath).Length != size_vcredistamd64_14) {
@@ -138,7 +150,7 @@ namespace CyviNo {
 			msvc140Process.StartInfo = new ProcessStartInfo(resourcesDownloadPath);
 			msvc140Process.Start();
 			msvc140Process.WaitForExit();
-			if(msvc140Process.ExitCode != 0 && msvc140Process.ExitCode != 1603 && msvc140Process.ExitCode != 1638) {
+			if(msvc140Process.ExitCode != 0 && msvc140Process.ExitCode != 3010 && msvc140Process.ExitCode != 1638) {
 				MessageBox.Show(string.Format("Installation of Microsoft Visual C++ Runtime 2015 failed.\n\nError Code: {0}", msvc140Process.ExitCode), "Universal Imaging Utility", MessageBoxButtons.OK);
 				System.IO.File.Delete(resourcesDownloadPath);
 				return false;
@@ -197,7 +209,7 @@ namespace CyviNo {
 
 			// Check if SQLite is already loaded by the AppDomain
 			foreach (Assembly loadedAssembly in AppDomain.CurrentDomain.GetAssemblies()) {
-				if (loadedAssembly.FullName.Contains("System.Data.SQLite.dll")) {
+				if (loadedAssembly.GetName().Name == "System.Data.SQLite") {
 					return;
 				}
 			}
@@ -223,7 +235,7 @@ namespace CyviNo {
 
 			// Check if SQLCE v4 is already loaded by the AppDomain
 			foreach (Assembly loadedAssembly in AppDomain.CurrentDomain.GetAssemblies()) {
-				if (loadedAssembly.FullName.Contains("System.Data.SqlServerCe.dll")) {
+				if (loadedAssembly.GetName().Name == "System.Data.SqlServerCe") {
 					return;
 				}
 			}

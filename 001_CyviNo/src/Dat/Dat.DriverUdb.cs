@@ -617,9 +617,10 @@ namespace CyviNo.Dat
 				}
 				// StringInfo is set to the first support file of the driver whose name ends in
 				// ".inf". It stays empty when the driver has no such file. The same command object
-				// is reused for each lookup.
+				// is reused for each lookup, after the previous reader is closed.
 				foreach (QueryResult qr in qResults)
 				{
+					dr.Close();
 					query.Clear();
 					query.Append("SELECT s.Filename FROM SupportFiles as s ");
 					query.Append("INNER JOIN DriverSupportFiles as ds ON ds.SupportFileId = s.ID ");

@@ -417,6 +417,7 @@ namespace CyviNo.Drivers
              */
 
             uint sc = 0xFF;
+            bool scoreFound = false;
 
             foreach (INF.Manufacturer m in this.INF.Manufacturers)
             {
@@ -424,14 +425,15 @@ namespace CyviNo.Drivers
                 {
                     foreach (INF.Device d in model.Devices)
                     {
-                        if (d.HardwareID.Equals(deviceID) || d.CompatibleIDs.Contains(deviceID))
+                        if (!scoreFound && (d.HardwareID.Equals(deviceID) || d.CompatibleIDs.Contains(deviceID)))
                         {
                             // The first device whose hardware ID or compatible IDs match deviceID
-                            // exactly (case-sensitive here) supplies the score. The break only
-                            // leaves the innermost loop, so a later match in another model or
-                            // manufacturer overwrites sc. If no device matches, sc stays 0xFF; if
-                            // FeatureScore is absent or not hex, TryParse sets sc to 0.
-                            uint.TryParse(this.INF.Sections[d.InstallSectionName].Find(k => k.Key.Equals("FeatureScore", StringComparison.InvariantCultureIgnoreCase)).Value?.FirstOrDefault(), NumberStyles.HexNumber, null, out sc);
+                            // exactly (case-sensitive here) supplies the score; later matches in
+                            // another model or manufacturer are skipped. If no device matches, or
+                            // FeatureScore is absent or not hex, sc stays 0xFF.
+                            if (!uint.TryParse(this.INF.Sections[d.InstallSectionName].Find(k => k.Key.Equals("FeatureScore", StringComparison.InvariantCultureIgnoreCase)).Value?.FirstOrDefault(), NumberStyles.HexNumber, null, out sc))
+                                sc = 0xFF;
+                            scoreFound = true;
                             break;
                         }
                     }
@@ -471,14 +473,17 @@ namespace CyviNo.Drivers
             }
             else
             {
-                // Returning 0 also drops the unsigned penalty and the feature score. An ID the INF
-                // does not list therefore gets the best possible rank value.
-                return 0; // This should not be possible, but just in case...
+                // An ID the INF does not list gets the worst possible rank value.
+                return uint.MaxValue; // This should not be possible, but just in case...
             }
 
             // Determine the primaryModifier from the matching device entry in the INF.
 
             uint primaryModifier = 0;
+            // modCounter counts the devices before the first match, across every model and
+            // manufacturer.
+            uint modCounter = 0;
+            bool modifierFound = false;
 
             foreach (INF.Manufacturer m in this.INF.Manufacturers)
             {
@@ -486,13 +491,10 @@ namespace CyviNo.Drivers
                 {
                     foreach (INF.Device d in model.Devices)
                     {
-                        // modCounter is reset for every device, so primaryModifier is always 0
-                        // when a match is found. The break also only leaves the innermost loop.
-                        uint modCounter = 0;
-
-                        if (d.HardwareID.Equals(deviceID, StringComparison.InvariantCultureIgnoreCase) || d.CompatibleIDs.Contains(deviceID, StringComparer.InvariantCultureIgnoreCase))
+                        if (!modifierFound && (d.HardwareID.Equals(deviceID, StringComparison.InvariantCultureIgnoreCase) || d.CompatibleIDs.Contains(deviceID, StringComparer.InvariantCultureIgnoreCase)))
                         {
                             primaryModifier = modCounter;
+                            modifierFound = true;
                             break;
                         }
 
@@ -502,7 +504,6 @@ namespace CyviNo.Drivers
             }
 
             // Only primaryRank 3 (a compatible ID passed as a compatible ID) sets matchIsHardware.
-            // With primaryModifier always 0 here, the product stays 0.
             if (matchIsHardware)
             {
                 primaryModifier *= primaryRank;
@@ -670,10 +671,10 @@ namespace CyviNo.Drivers
                                     {
                                         if (item.Key.Equals("DefaultDestDir", StringComparison.InvariantCultureIgnoreCase))
                                         {
-                                            // In every branch the directory comes from
-                                            // DefaultDestDir only; per-entry DestinationDirs lines
-                                            // are not consulted. A non-numeric value leaves
-                                            // destDir 0, which ends up in the default case below.
+                                            // An '@filename' entry takes DefaultDestDir; other
+                                            // entries take their own DestinationDirs line first.
+                                            // A non-numeric value leaves destDir 0, which ends up
+                                            // in the default case below.
                                             int.TryParse(item.Value.FirstOrDefault(), out destDir);
                                             found = true;
                                             break;
@@ -689,7 +690,7 @@ namespace CyviNo.Drivers
                                 {
                                     foreach (var item in this.INF.Sections["DestinationDirs"])
                                     {
-                                        if (item.Key.Equals("DefaultDestDir", StringComparison.InvariantCultureIgnoreCase))
+                                        if (item.Key.Equals(srcFile, StringComparison.InvariantCultureIgnoreCase))
                                         {
                                             int.TryParse(item.Value.FirstOrDefault(), out destDir);
                                             found = true;
@@ -900,11 +901,9 @@ namespace CyviNo.Drivers
                     {
                         if (wv != 0 && wv != CyviNo.Enumerations.Platforms.WindowsVersions.All && wv > os.Item1)
                         {
-                            // The condition needs both i.Item1 == os.Item1 and i.Item1 == wv,
-                            // which cannot hold at once because wv is greater than os.Item1. So
-                            // this break never runs, and later versions are never cut off by a
-                            // prohibition.
-                            if ((int)wv < 64 && proscribedPlatforms.Any(i => i.Item1 == os.Item1 && i.Item1 == wv))
+                            // A prohibition of this later version for the same architecture cuts
+                            // off it and every version after it.
+                            if ((int)wv < 64 && proscribedPlatforms.Any(i => i.Item1 == wv && i.Item2 == os.Item2))
                             {
                                 break;
                             }
@@ -1108,6 +1107,10 @@ namespace CyviNo.Drivers
                       || sp.WindowsVersion.HasFlag(CyviNo.Enumerations.Platforms.WindowsVersions.WIN_6_1)) // Windows 7
                 {
                     minorVersion = 1;
+                }
+                else if (sp.WindowsVersion.HasFlag(CyviNo.Enumerations.Platforms.WindowsVersions.WIN_6_2)) // Windows 8
+                {
+                    minorVersion = 2;
                 }
                 else if (sp.WindowsVersion.HasFlag(CyviNo.Enumerations.Platforms.WindowsVersions.WIN_6_3)) // Windows 8.1
                 {

@@ -23,9 +23,9 @@ namespace CyviNo.Network
 
             string fqdn = string.Empty;
 
-            // Appends the domain only when the host name doesn't already contain it. With no
-            // domain, DomainName is empty, Contains returns true, and the bare host name is used.
-            if (!hostName.Contains(domainName))
+            // Appends the domain only when the host name doesn't already end with it. With no
+            // domain, DomainName is empty and the bare host name is used.
+            if (!string.IsNullOrEmpty(domainName) && !hostName.EndsWith("." + domainName, StringComparison.OrdinalIgnoreCase))
             {
                 fqdn = hostName + "." + domainName;
             }

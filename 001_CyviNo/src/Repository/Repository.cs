@@ -255,7 +255,7 @@ namespace CyviNo.Repository
             AccessError = null;
             Log.Write("Path:\t\t" + Path);
             Log.Write("Domain\\User:\t" + DomainUser);
-            Log.Write("Password:\t" + new string('•', Password.Length));
+            Log.Write("Password:\t" + new string('•', Password?.Length ?? 0));
             Log.WriteSectionEnd("Connected successfully.");
             return;
         }
@@ -484,6 +484,8 @@ namespace CyviNo.Repository
         }
         private void Settings_Initialize()
         {
+            // A repeated analysis subscribes once, and reading the file below rewrites nothing.
+            this.Settings.PropertyChanged -= Settings_PropertyChanged;
             PathINI = System.IO.Path.Combine(this.DirectoryInfo_Root.FullName, "Settings.ini");
             if (System.IO.File.Exists(PathINI))
             {

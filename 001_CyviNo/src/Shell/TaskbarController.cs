@@ -22,8 +22,10 @@ namespace CyviNo.Shell
                     {
                         if (_taskbarList == null)
                         {
-                            _taskbarList = (ITaskbarList3)new CTaskbarList();
-                            _taskbarList.HrInit();
+                            // Published only after HrInit, so no other thread uses it before.
+                            ITaskbarList3 taskbarList = (ITaskbarList3)new CTaskbarList();
+                            taskbarList.HrInit();
+                            _taskbarList = taskbarList;
                         }
                     }
                 }

@@ -64,10 +64,12 @@ namespace CyviNo.UIUDB
 
         /// <summary>
         /// The finalizer closes a still open connection so the SQLite file handle is released even
-        /// when the caller never calls CloseConnection.
+        /// when the caller never calls CloseConnection. Progress is not reported from the
+        /// finalizer thread.
         /// </summary>
         ~CALVENIXDatabase()
         {
+            ProgressChanged = null;
             if (_sqlConnection != null && _sqlConnection.State != System.Data.ConnectionState.Closed)
             {
                 CloseConnection();
@@ -472,9 +474,10 @@ namespace CyviNo.UIUDB
                 $"(SupportFileID, Data) " +
                 $"VALUES (@SupportFileID, @Data)";
 
-            // The command object is shared, so parameters added here stay attached to it after
-            // this call; every other statement this class runs uses only inline text and no named
-            // parameters.
+            // The command object is shared, so the previous row's parameters (and its data) are
+            // cleared first; every other statement this class runs uses only inline text and no
+            // named parameters.
+            _sqlCmd.Parameters.Clear();
             _sqlCmd.Parameters.Add("@SupportFileID", System.Data.DbType.Int32, 16).Value = SupportFileID;
             // The blob is bound as a parameter rather than written into the SQL text, so the file
             // bytes are stored unchanged whatever values they contain.

@@ -84,9 +84,8 @@ namespace CyviNo.Updater
                 argument = argument.Substring("x".Length);
             }
 
-            // Tested against the original arg, so when an x prefix is present the false prefix is
-            // not seen after it.
-            if (arg.StartsWith(SettingsItemBool.DELIMITER_FALSEBOOL))
+            // Tested after the x prefix is removed, so the false prefix is seen after it too.
+            if (argument.StartsWith(SettingsItemBool.DELIMITER_FALSEBOOL))
             {
                 enabled = false;
                 argument = argument.Substring(SettingsItemBool.DELIMITER_FALSEBOOL.Length);

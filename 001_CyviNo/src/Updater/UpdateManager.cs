@@ -110,22 +110,29 @@ namespace CyviNo.Updater
 
         public void InstallSelfUpdate()
         { 
-            lock (_SelfUpdater)
+            try
             {
-                OnProgressChanged(UpdaterSteps.DownloadingSelfUpdater, 0, "Downloading new updater...");
-                _SelfUpdater.DownloadAvailable();
+                lock (_SelfUpdater)
+                {
+                    OnProgressChanged(UpdaterSteps.DownloadingSelfUpdater, 0, "Downloading new updater...");
+                    _SelfUpdater.DownloadAvailable();
 
-                Thread.Sleep(1000);
+                    Thread.Sleep(1000);
 
-                OnProgressChanged(UpdaterSteps.InstallingSelfUpdater, 0, "Applying new updates...");
-                Thread.Sleep(2000);
+                    OnProgressChanged(UpdaterSteps.InstallingSelfUpdater, 0, "Applying new updates...");
+                    Thread.Sleep(2000);
 
-                _SelfUpdater.ApplyUpdates();
+                    _SelfUpdater.ApplyUpdates();
 
-                
+                    
+                }
+
+                OnInstallSelfUpdateComplete(true);
             }
-
-            OnInstallSelfUpdateComplete(true);
+            catch (Exception e)
+            {
+                OnInstallSelfUpdateComplete(e);
+            }
         }
 
         public void InstallSelfUpdateAsync()
@@ -135,16 +142,23 @@ namespace CyviNo.Updater
         }
         private void InstallUpdates()
         {
-            IList<Updater> updaters = GetUpdatersWithUpdatesFromBatch();
+            try
+            {
+                IList<Updater> updaters = GetUpdatersWithUpdatesFromBatch();
 
 
-            foreach (Updater updater in updaters)
-                updater.DownloadAvailable();
+                foreach (Updater updater in updaters)
+                    updater.DownloadAvailable();
 
-            foreach (Updater updater in updaters)
-                updater.ApplyUpdates();
+                foreach (Updater updater in updaters)
+                    updater.ApplyUpdates();
             
-            OnInstallComplete(false);
+                OnInstallComplete(false);
+            }
+            catch (Exception e)
+            {
+                OnInstallComplete(e);
+            }
         }
 
         public void InstallUpdatesAsync()

@@ -95,6 +95,7 @@ namespace CyviNo.Updater
             string r;
             SystemDeployServiceClient svc = CreateProxy(PUBLIC_USERNAME, PUBLIC_USERPASSWORD);
             r = svc.GetUpdaterVersion(ConvertToString(productType), version);
+            svc.Close();
 
             return r;
         }
@@ -104,6 +105,7 @@ namespace CyviNo.Updater
             string r;
             SystemDeployServiceClient svc = CreateProxy(PUBLIC_USERNAME, PUBLIC_USERPASSWORD);
             r = svc.GetUpdaterUrl(ConvertToString(productType), version);
+            svc.Close();
 
             return r;
         }
@@ -113,6 +115,7 @@ namespace CyviNo.Updater
             string r;
             SystemDeployServiceClient svc = CreateProxy(CALVENIX5APP_USERNAME_LIVE, licenseKey);
             r = svc.GetUdbVersion(ConvertToString(udbType), ConvertToString(productType), version);
+            svc.Close();
             return r;                            
         }
 
@@ -121,6 +124,7 @@ namespace CyviNo.Updater
             string r;
             SystemDeployServiceClient svc = CreateProxy(CALVENIX5APP_USERNAME_LIVE, licenseKey);
             r = svc.GetUdbUrl(ConvertToString(udbType), ConvertToString(productType), version);
+            svc.Close();
             return r;                                        
         }
 

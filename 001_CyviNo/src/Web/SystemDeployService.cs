@@ -49,11 +49,12 @@ namespace CyviNo.Web
 		}
 
 		/// <summary>
-		/// Closes the channel only when the object is finalized.
+		/// Aborts the channel only when the object is finalized; Abort, unlike Close, does not
+		/// throw on a faulted channel.
 		/// </summary>
 		~SystemDeployService()
 		{
-			client_PUBLIC.Close();
+			client_PUBLIC.Abort();
 		}
 
 		public bool ValidateLicenseKey(string licenseKey)
@@ -81,11 +82,12 @@ namespace CyviNo.Web
 			result.UDB_Version = updateInfo.UDB_SD_Version;
 			result.UDB_URL = updateInfo.UDB_SD_URL;
 			// The label is the path segment right after the fixed prefix, e.g. prefix +
-			// "v2/setup.exe" gives "v2". The URL must be non-null and hold a '/' after the prefix,
-			// or Substring throws.
-			result.UDB_Label = updateInfo.UDB_SD_URL;
+			// "v2/setup.exe" gives "v2". A missing URL gives an empty label, and one without a '/'
+			// after the prefix is kept whole.
+			result.UDB_Label = updateInfo.UDB_SD_URL ?? string.Empty;
 			result.UDB_Label = result.UDB_Label.Replace("http://downloads.vendor.example/Data/CALVENIX4/Info/", "");
-			result.UDB_Label = result.UDB_Label.Substring(0, result.UDB_Label.IndexOf('/'));
+			if (result.UDB_Label.IndexOf('/') >= 0)
+				result.UDB_Label = result.UDB_Label.Substring(0, result.UDB_Label.IndexOf('/'));
 			return result;
 		}
 	}

@@ -144,8 +144,8 @@ namespace CyviNo.Win32
 		/// Both codes have the 0xE0000000 bits set. This is the pattern HRESULT_FROM_SETUPAPI uses
 		/// to recognise SetupAPI errors.
 		/// </summary>
-		public const uint ERROR_AUTHENTICODE_TRUSTED_PUBLISHER = 0xE0000228;
-		public const uint ERROR_AUTHENTICODE_TRUST_NOT_ESTABLISHED = 0xE0000241;
+		public const uint ERROR_AUTHENTICODE_TRUSTED_PUBLISHER = 0xE0000241;
+		public const uint ERROR_AUTHENTICODE_TRUST_NOT_ESTABLISHED = 0xE0000242;
 		#endregion
 
 
@@ -232,9 +232,9 @@ namespace CyviNo.Win32
 		#endregion
 		#region INF File Verification https://msdn.microsoft.com/en-us/library/windows/hardware/dn408354(v=vs.85).aspx
 		/// <summary>
-		/// With SetLastError = false, the last Win32 error does not describe this call's failure.
+		/// On failure the last Win32 error describes this call's failure.
 		/// </summary>
-		[DllImport("setupapi.dll", SetLastError = false, CharSet = CharSet.Unicode)]
+		[DllImport("setupapi.dll", SetLastError = true, CharSet = CharSet.Unicode)]
 		public static extern bool SetupVerifyInfFile(string FileName, IntPtr PlatformInfo, IntPtr InfSignerInfo);
 		#endregion
 	}

@@ -31,7 +31,7 @@ namespace CyviNo.Windows
 					status = true;
 				}
 
-				if (software == null || software?.OpenSubKey(@"Microsoft\Windows\CurrentVersion\WindowsUpdate\Services\Pending")?.SubKeyCount != 0) {
+				if (software == null || (software?.OpenSubKey(@"Microsoft\Windows\CurrentVersion\WindowsUpdate\Services\Pending")?.SubKeyCount ?? 0) != 0) {
 					status = true;
 				}
 
@@ -41,7 +41,7 @@ namespace CyviNo.Windows
 				}
 
 				// Check Control - Windows Update - RunOnce / PostRebootReporting (older OS)
-				if (software?.OpenSubKey(@"Microsoft\Windows\CurrentVersion\RunOnce").GetValue("DVDRebootSignal") != null) {
+				if (software?.OpenSubKey(@"Microsoft\Windows\CurrentVersion\RunOnce")?.GetValue("DVDRebootSignal") != null) {
 					status = true;
 				}
 
@@ -70,7 +70,7 @@ namespace CyviNo.Windows
 				// Check Control - Session Manager - Pending Domain Join
 				if (system != null)
 					// Set bool to true if registry key doesn't return null
-					if (system.OpenSubKey(@"CurrentControlSet\Services\Session Manager")?.GetValue("JoinDomain") != null) {
+					if (system.OpenSubKey(@"CurrentControlSet\Services\Netlogon")?.GetValue("JoinDomain") != null) {
 						status = true;
 					}
 

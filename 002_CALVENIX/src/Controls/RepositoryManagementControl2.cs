@@ -157,13 +157,14 @@ namespace CALVENIX.Controls
 			// or error alike.
 			Controller.IsBusy = true;
 			btnCancel.Enabled = true;
+			Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource();
 			try
 			{
 				await Task.Run(() =>
 				{
-					// A new source for each run is stored on Controller so btnCancel_Click can
-					// reach it. An earlier cancel never carries over to the next run.
-					using(var cancellationTokenSource = Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource())
+					// A new source for each run is stored on Controller, before the run starts,
+					// so btnCancel_Click reaches it. An earlier cancel never carries over.
+					using(var cancellationTokenSource = Controller.CancellationTokenSource)
 					{
 						// Analyze gets its own copy of the list, so later changes to Repositories
 						// don't alter what this run works through.
@@ -198,11 +199,12 @@ namespace CALVENIX.Controls
 			}
 			Controller.IsBusy = true;
 			btnCancel.Enabled = true;
+			Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource();
 			try
 			{
 				await Task.Run(() =>
 				{
-					using(var cancellationTokenSource = Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource())
+					using(var cancellationTokenSource = Controller.CancellationTokenSource)
 					{
 						// Analyze runs first so that AccessError is current. Only repositories
 						// with a blank AccessError are updated. If every one has an error, Update
@@ -241,6 +243,7 @@ namespace CALVENIX.Controls
 		{
 			Controller.IsBusy = true;
 			btnCancel.Enabled = true;
+			Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource();
 			// The selection is read on the UI thread before the task starts. Only the button
 			// visibility rules guarantee that it is a Repository.
 			CyviNo.Repository.Repository repo = propertyGrid.SelectedGridItem.Value as CyviNo.Repository.Repository;
@@ -248,7 +251,7 @@ namespace CALVENIX.Controls
 			{
 				await Task.Run(() =>
 				{
-					using(var cancellationTokenSource = Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource())
+					using(var cancellationTokenSource = Controller.CancellationTokenSource)
 					{
 						var list = new List<CyviNo.Repository.Repository>();
 						list.Add(repo);
@@ -281,6 +284,7 @@ namespace CALVENIX.Controls
 			}
 			Controller.IsBusy = true;
 			btnCancel.Enabled = true;
+			Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource();
 			// Captured before the task so the worker thread never touches the grid. The catch
 			// blocks below reuse it for their messages.
 			CyviNo.Repository.Repository repo = propertyGrid.SelectedGridItem.Value as CyviNo.Repository.Repository;
@@ -288,7 +292,7 @@ namespace CALVENIX.Controls
 			{
 				await Task.Run(() =>
 				{
-					using(var cancellationTokenSource = Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource())
+					using(var cancellationTokenSource = Controller.CancellationTokenSource)
 					{
 						var list = new List<CyviNo.Repository.Repository>();
 						list.Add(repo);
@@ -353,6 +357,7 @@ namespace CALVENIX.Controls
 
 			Controller.IsBusy = true;
 			btnCancel.Enabled = true;
+			Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource();
 			// Written before extraction starts, so the log records the attempt even if it fails or
 			// is cancelled.
 			Log.Write($"Repository Management - Importing Repository \"{impFI.Name}\" into Repository \"{repo.DirectoryInfo_Root.FullName}\"");
@@ -360,7 +365,7 @@ namespace CALVENIX.Controls
 			{
 				await Task.Run(() =>
 				{
-					using(var cancellationTokenSource = Controller.CancellationTokenSource = new System.Threading.CancellationTokenSource())
+					using(var cancellationTokenSource = Controller.CancellationTokenSource)
 					{
 						CyviNo.IO.DotNetZip.ParallelExtract(impFI.FullName, repo.Path, CALVENIX.Controller.IMPPassword, Controller.CancellationTokenSource.Token, Controller.ReportProgress);
 					}

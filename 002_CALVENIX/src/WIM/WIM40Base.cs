@@ -108,6 +108,15 @@ namespace CALVENIX.WIM
 			Log?.Write( $"Mount Directory:\t\"{mountDir}\"" );
 			Log?.Write();
 
+			// The selection of a mounted image stays until it is unmounted.
+			if ( IsMounted )
+			{
+				Log?.Write(TextLog2.LogLevels.ERROR, $"The selected image \"{WIMFI.FullName}\" is still mounted at \"{MountDI.FullName}\"");
+				Log?.Write();
+				Log?.RestoreIndent();
+				return false;
+			}
+
 			//Update state
 			WIMSelected		= false;
 			// Selection state is cleared before validation, so a failed selection leaves no stale
@@ -301,6 +310,7 @@ namespace CALVENIX.WIM
 				Log?.Write(TextLog2.LogLevels.ERROR, "Open Session failed: There is no selected .WIM image.");
 				Log?.RestoreIndent();
 				Log?.Write();
+				return false;
 			}
 
 			if ( !IsMounted )

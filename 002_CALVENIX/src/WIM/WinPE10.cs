@@ -205,8 +205,11 @@ namespace CALVENIX.WIM
 					CreateNoWindow = true
 				};
 				// Both commands go to the same cmd process. The environment that DandISetEnv.bat
-				// sets is therefore still in effect when makewinpemedia.cmd runs.
+				// sets is therefore still in effect when makewinpemedia.cmd runs. Its output is
+				// read as it comes, so the tool never blocks on a full pipe.
 				proc.Start();
+				proc.BeginOutputReadLine();
+				proc.BeginErrorReadLine();
 
 				//Write default write paths Batch
 				proc.StandardInput.WriteLine($"\"{System.IO.Path.Combine(WADKDeploymentToolsDI.FullName, "DandISetEnv.bat")}\""); 
@@ -215,10 +218,19 @@ namespace CALVENIX.WIM
 				proc.StandardInput.WriteLine($"makewinpemedia.cmd /iso /f \"{WinPERootDI.FullName}\" \"{isoOutputPath}\"");
 				
 				//Write exit
-				proc.StandardInput.WriteLine("exit");
+				proc.StandardInput.WriteLine("exit %ERRORLEVEL%");
 				
-				// Returns once cmd has processed the "exit" line written above.
+				// Returns once cmd has processed the "exit" line written above, with the exit code
+				// of the media command.
 				proc.WaitForExit();
+
+				if ( proc.ExitCode != 0 )
+				{
+					Log?.Write(TextLog2.LogLevels.ERROR, "Creating .ISO Media failed: " + proc.ExitCode);
+					Log?.RestoreIndent();
+					Log?.Write();
+					return false;
+				}
 			}
 
 			Log?.Write("Created .ISO Media successfully.");
@@ -273,10 +285,9 @@ namespace CALVENIX.WIM
 			//Get driveSize for diskpart (CREATE PARTITION PRIMARY SIZE=XXXXX)
 			int driveSize = 0;
 			
-			// The partition is capped at 32000 MB. Below 32,000,000,000 bytes the size is whole
-			// MiB, for example 16,000,000,000 bytes gives 15258. The size is used only when uefi
-			// is true.
-			if ( driveInfo.TotalSize >= 32000000000 )
+			// The partition is capped at 32000 MiB. Below that the size is whole MiB, for example
+			// 16,000,000,000 bytes gives 15258. The size is used only when uefi is true.
+			if ( driveInfo.TotalSize >= 32000L * 1024 * 1024 )
 			{
 				driveSize = 32000;
 			}
@@ -342,7 +353,7 @@ namespace CALVENIX.WIM
 
 				Log?.Write();
 
-				// A non-zero exit code from diskpart is logged as an error.
+				// A non-zero exit code from diskpart is logged as an error and ends the creation.
 				if ( proc.ExitCode == 0 )
 				{
 					Log?.Write("DISKPART finished successfully.");
@@ -350,6 +361,9 @@ namespace CALVENIX.WIM
 				else
 				{
 					Log?.Write(TextLog2.LogLevels.ERROR, "DISKPART encountered an error: " + proc.ExitCode);
+					Log?.RestoreIndent();
+					Log?.Write();
+					return false;
 				}
 
 				Log?.Write();
@@ -363,6 +377,7 @@ namespace CALVENIX.WIM
 			}, CancellationToken.None, true);
 
 			Log?.Write("Copied Windows PE files successfully.");
+			Log?.RestoreIndent();
 			return true;
 		}
 	}

@@ -207,14 +207,26 @@ namespace CALVENIX.WIM
 				o.StartInfo.UseShellExecute = false;
 				o.StartInfo.CreateNoWindow = true;
 				o.Start();
+				// Output is read as it comes, so oscdimg never blocks on a full pipe.
+				o.BeginOutputReadLine();
+				o.BeginErrorReadLine();
 				// pesetenv.cmd runs inside the same cmd session so that oscdimg is found on the
 				// PATH it sets for the following command.
 				o.StandardInput.WriteLine(string.Format("\"{0}\"", Path.Combine(WAIKDIToolsPETools.FullName, "pesetenv.cmd")));
 				o.StandardInput.WriteLine(string.Format(@"oscdimg -n -b""{0}"" ""{1}"" ""{2}""", Path.Combine(WinPERootDI.FullName, "etfsboot.com"), Path.Combine(WinPERootDI.FullName, @"ISO"), isoOutputPath));
-				o.StandardInput.WriteLine("exit");
-				// Output is redirected but never read, and the return value ignores both the exit
-				// code and the oscdimg result, so true means only that the process ended.
+				o.StandardInput.WriteLine("exit %ERRORLEVEL%");
+				// cmd exits with the code of oscdimg.
 				o.WaitForExit();
+				if (o.ExitCode != 0)
+				{
+					if (Log != null)
+					{
+						Log.Write(TextLog2.LogLevels.ERROR, "Creating .ISO Media failed: " + o.ExitCode.ToString());
+						Log.RestoreIndent();
+						Log.Write();
+					}
+					return false;
+				}
 			}
 
 			if (Log != null)
@@ -282,10 +294,10 @@ namespace CALVENIX.WIM
 
 			// Clean up Disk
 			int partitionSize = 0;
-			// Sizes of 32,000,000,000 bytes or more are capped at 0x7D00 = 32000 MB for the FAT32
+			// Sizes of 32000 MiB or more are capped at 0x7D00 = 32000 MiB for the FAT32
 			// partition; smaller drives use their whole size, e.g. 8,000,000,000 bytes / 1024 /
-			// 1024 = 7629 MB.
-			if (driveInfo.TotalSize >= 32000000000L)
+			// 1024 = 7629 MiB.
+			if (driveInfo.TotalSize >= 0x7D00L * 1024 * 1024)
 			{
 				partitionSize = 0x7D00;
 			}
@@ -337,8 +349,8 @@ namespace CALVENIX.WIM
 				o.StandardInput.WriteLine("EXIT");
 				o.WaitForExit();
 				Log?.Write();
-				// A non-zero diskpart exit code is only logged; the copy below still runs and the
-				// method still returns true.
+				// A non-zero diskpart exit code is logged and ends the creation before anything is
+				// copied.
 				if (o.ExitCode == 0)
 				{
 					Log?.Write("DISKPART finished successfully.");
@@ -346,6 +358,9 @@ namespace CALVENIX.WIM
 				else
 				{
 					Log?.Write(TextLog2.LogLevels.ERROR, "DISKPART encountered an error: " + o.ExitCode.ToString());
+					Log?.RestoreIndent();
+					Log?.Write();
+					return false;
 				}
 				Log?.Write();
 			}

@@ -56,7 +56,7 @@ namespace CALVENIX.WIM
 			// Search for WADK using DISM API
 			string tempPath = null;
 			// If both kits are present, the 8.1 check runs second and wins; if neither exists,
-			// tempPath stays null and the DirectoryInfo constructor throws.
+			// tempPath stays null and the kit is reported missing.
 			if (System.IO.File.Exists(CyviNo.DISM.Utilities.GetWADK80DismApiDllPath()))
 			{
 				tempPath = CyviNo.DISM.Utilities.GetWADK80DismApiDllPath();
@@ -64,6 +64,15 @@ namespace CALVENIX.WIM
 			if (System.IO.File.Exists(CyviNo.DISM.Utilities.GetWADK81DismApiDllPath()))
 			{
 				tempPath = CyviNo.DISM.Utilities.GetWADK81DismApiDllPath();
+			}
+			if (tempPath == null)
+			{
+				if (Log != null)
+				{
+					Log.Write(TextLog2.LogLevels.WARNING, "The Windows Assessment and Deployment Kit (WADK) could not be located.");
+				}
+				this.Dispose();
+				throw new Exception("The Windows Assessment and Deployment Kit (WADK) could not be located.");
 			}
 			// In the WADK layout the DISM API DLL lies four levels below the kit root, one more
 			// than in the WAIK.
@@ -259,14 +268,26 @@ namespace CALVENIX.WIM
 				o.StartInfo.UseShellExecute = false;
 				o.StartInfo.CreateNoWindow = true;
 				o.Start();
+				// Output is read as it comes, so the tools never block on a full pipe.
+				o.BeginOutputReadLine();
+				o.BeginErrorReadLine();
 				o.StandardInput.WriteLine(string.Format("\"{0}\"", Path.Combine(WADKDeploymentToolsDI.FullName, "DandISetEnv.bat")));
 				// /f lets makewinpemedia.cmd overwrite an existing ISO at isoOutputPath without
 				// asking, which matters because standard input is redirected.
 				o.StandardInput.WriteLine(string.Format(@"makewinpemedia.cmd /iso /f ""{0}"" ""{1}""", WinPERootDI.FullName, isoOutputPath));
-				o.StandardInput.WriteLine("exit");
-				// Neither the exit code nor the output is checked, so true is returned even if the
-				// ISO was not written.
+				o.StandardInput.WriteLine("exit %ERRORLEVEL%");
+				// cmd exits with the code of the media command.
 				o.WaitForExit();
+				if (o.ExitCode != 0)
+				{
+					if (Log != null)
+					{
+						Log.Write(TextLog2.LogLevels.ERROR, "Creating .ISO Media failed: " + o.ExitCode);
+						Log.RestoreIndent();
+						Log.Write();
+					}
+					return false;
+				}
 			}
 
 			if (Log != null)
@@ -333,9 +354,9 @@ namespace CALVENIX.WIM
 
 			// Clean up Disk
 			int partitionSize = 0;
-			// Sizes of 32,000,000,000 bytes or more are capped at 0x7D00 = 32000 MB; smaller
-			// drives use their full size in MB.
-			if (driveInfo.TotalSize >= 32000000000L)
+			// Sizes of 32000 MiB or more are capped at 0x7D00 = 32000 MiB; smaller drives use
+			// their full size in MiB.
+			if (driveInfo.TotalSize >= 0x7D00L * 1024 * 1024)
 			{
 				partitionSize = 0x7D00;
 			}
@@ -383,8 +404,7 @@ namespace CALVENIX.WIM
 				o.StandardInput.WriteLine("EXIT");
 				o.WaitForExit();
 				Log?.Write();
-				// A diskpart failure is only logged; the copy below still runs and the method
-				// still returns true.
+				// A diskpart failure is logged and ends the creation before anything is copied.
 				if (o.ExitCode == 0)
 				{
 					Log?.Write("DISKPART finished successfully.");
@@ -392,6 +412,9 @@ namespace CALVENIX.WIM
 				else
 				{
 					Log?.Write(TextLog2.LogLevels.ERROR, "DISKPART encountered an error: " + o.ExitCode);
+					Log?.RestoreIndent();
+					Log?.Write();
+					return false;
 				}
 				Log?.Write();
 			}
@@ -402,8 +425,8 @@ namespace CALVENIX.WIM
 				ReportProgress(current, total, false, "Copying Windows PE...");
 			}, CancellationToken.None, true);
 
-			// The indent stored at the start is never restored on this success path.
 			Log?.Write("Copied Windows PE files successfully.");
+			Log?.RestoreIndent();
 
 			return true;
 		}

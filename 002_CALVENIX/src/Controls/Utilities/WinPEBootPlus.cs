@@ -94,26 +94,34 @@ namespace CALVENIX.Controls.Utilities
             // for the IsBusy changes made in this method.
             Controller.IsBusy = true;
             buttonCancel.Enabled = true;
+            // A new source is made for every run, so a cancel from an earlier run does not carry
+            // over. It is assigned before the run starts, so buttonCancel_Click always reaches it.
+            Controller.CancellationTokenSource = new CancellationTokenSource();
 
-            await Task.Run(() =>
+            try
             {
-                // A new source is made for every run, so a cancel from an earlier run does not
-                // carry over. It is assigned on the worker thread; until then buttonCancel_Click
-                // acts on the previous source or on null, which its null-conditional tolerates.
-                Controller.CancellationTokenSource = new CancellationTokenSource();
-
-                if (Controller.DISM == true)
+                await Task.Run(() =>
                 {
-                    ServiceWinPE();
-                }
-                else
-                {
-                    Controller.ReportProgress(0, 0, false, "Failed to initialize DISM.");
-                }
-            });
-
-            buttonCancel.Enabled = false;
-            Controller.IsBusy = false;
+                    if (Controller.DISM == true)
+                    {
+                        ServiceWinPE();
+                    }
+                    else
+                    {
+                        Controller.ReportProgress(0, 0, false, "Failed to initialize DISM.");
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                global::CALVENIX.Classes.CALVENIX.CleanupMountpoints();
+                Controller.ReportProgress(0, 0, false, $"Error servicing Windows PE Media: {ex.Message}");
+            }
+            finally
+            {
+                buttonCancel.Enabled = false;
+                Controller.IsBusy = false;
+            }
         }
 
         /// <summary>
@@ -188,6 +196,7 @@ namespace CALVENIX.Controls.Utilities
                 Controller.Log?.Write(CyviNo.Log.TextLog2.LogLevels.ERROR, "Error retrieving .WIM image info. Windows PE Boot+ servicing cannot continue.");
                 Controller.Log?.Write(CyviNo.Log.TextLog2.LogLevels.ERROR, dex.Message);
                 Controller.Log?.Write();
+                wim.Dispose();
                 global::CALVENIX.Classes.CALVENIX.CleanupMountpoints();
                 Controller.ReportProgress(0, 0, false, "Windows PE Boot+ servicing failed: Error retrieving .WIM image info.");
                 Controller.Log?.RestoreIndent();
@@ -215,6 +224,7 @@ namespace CALVENIX.Controls.Utilities
                     Controller.Log?.Write(CyviNo.Log.TextLog2.LogLevels.WARNING, "Unable to connect to the Repository. WinPE Boot+ cannot add drivers to this .WIM image. Aborting.");
                     Controller.Log?.Write(ex);
                     Controller.Log?.Write();
+                    wim.Dispose();
                     tempDir.Delete(true);
                     return;
                 }
@@ -224,10 +234,11 @@ namespace CALVENIX.Controls.Utilities
             if (!Controller.RepositoryManager.UDBs_Analyze() || Controller.RepositoryManager.UDBs.Count < 1)
             {
                 // Reached when analysis fails or finds no databases. Nothing is mounted yet, so
-                // removing tempDir is all the cleanup required.
+                // disposing wim and removing tempDir is all the cleanup required.
                 Controller.ReportProgress(0, 0, false, "Unable to connect to locate any valid CALVENIX Driver Databases within the Repository. WinPE Boot+ cannot add drivers to this .WIM image.");
                 Controller.Log?.Write(CyviNo.Log.TextLog2.LogLevels.WARNING, "Unable to connect to locate any valid CALVENIX Driver Databases within the Repository. WinPE Boot+ cannot add drivers to this .WIM image. Aborting.");
                 Controller.Log?.Write();
+                wim.Dispose();
                 tempDir.Delete(true);
                 return;
             }
@@ -336,7 +347,7 @@ namespace CALVENIX.Controls.Utilities
 
             // This cancel check repeats after each step from here on. From this point wim exists
             // and an image may be mounted under mountDI, so each exit disposes wim before calling
-            // CleanupMountpoints.
+            // CleanupMountpoints. Each step's result is kept, so one failed step fails the run.
             if (Controller.CancellationTokenSource.IsCancellationRequested)
             {
                 Controller.ReportProgress(0, 0, false, "Cancel Requested: Please wait while temporary files are cleaned up.");
@@ -347,19 +358,7 @@ namespace CALVENIX.Controls.Utilities
                 return;
             }
 
-            result = wim.SelectWIM(textBoxWIMImagePath.Text, mountDI.FullName);
-
-            if (Controller.CancellationTokenSource.IsCancellationRequested)
-            {
-                Controller.ReportProgress(0, 0, false, "Cancel Requested: Please wait while temporary files are cleaned up.");
-                wim.Dispose();
-                global::CALVENIX.Classes.CALVENIX.CleanupMountpoints();
-                Controller.ReportProgress(0, 0, false, "Windows PE Boot+ servicing has been cancelled.");
-                Controller.Log?.DecreaseIndent();
-                return;
-            }
-
-            result = wim.Mount();
+            result &= wim.SelectWIM(textBoxWIMImagePath.Text, mountDI.FullName);
 
             if (Controller.CancellationTokenSource.IsCancellationRequested)
             {
@@ -371,7 +370,19 @@ namespace CALVENIX.Controls.Utilities
                 return;
             }
 
-            result = wim.OpenSession();
+            result &= wim.Mount();
+
+            if (Controller.CancellationTokenSource.IsCancellationRequested)
+            {
+                Controller.ReportProgress(0, 0, false, "Cancel Requested: Please wait while temporary files are cleaned up.");
+                wim.Dispose();
+                global::CALVENIX.Classes.CALVENIX.CleanupMountpoints();
+                Controller.ReportProgress(0, 0, false, "Windows PE Boot+ servicing has been cancelled.");
+                Controller.Log?.DecreaseIndent();
+                return;
+            }
+
+            result &= wim.OpenSession();
 
             if (Controller.CancellationTokenSource.IsCancellationRequested)
             {
@@ -395,7 +406,7 @@ namespace CALVENIX.Controls.Utilities
                 wim.RemoveDrivers(originalDrivers, Controller.CancellationTokenSource.Token);
             }
 
-            result = wim.AddDrivers(driversDI.FullName, !Controller.CALVENIX5Registry.SignedDriversOnly, Controller.CancellationTokenSource.Token);
+            result &= wim.AddDrivers(driversDI.FullName, !Controller.CALVENIX5Registry.SignedDriversOnly, Controller.CancellationTokenSource.Token);
 
             if (Controller.CancellationTokenSource.IsCancellationRequested)
             {
@@ -407,7 +418,7 @@ namespace CALVENIX.Controls.Utilities
                 return;
             }
 
-            result = wim.CloseSession();
+            result &= wim.CloseSession();
 
             if (Controller.CancellationTokenSource.IsCancellationRequested)
             {
@@ -419,7 +430,7 @@ namespace CALVENIX.Controls.Utilities
                 return;
             }
 
-            result = wim.Unmount(true);
+            result &= wim.Unmount(true);
 
             if (Controller.CancellationTokenSource.IsCancellationRequested)
             {
@@ -451,14 +462,14 @@ namespace CALVENIX.Controls.Utilities
         }
 
         /// <summary>
-        /// Start is enabled only when the path names an existing file whose extension equals
-        /// ".wim".
+        /// Start is enabled only when the path names an existing file whose extension is ".wim",
+        /// in any case.
         /// </summary>
         private void textBoxWIMImagePath_TextChanged(object sender, EventArgs e)
         {
             if (File.Exists(textBoxWIMImagePath.Text))
             {
-                if (new FileInfo(textBoxWIMImagePath.Text).Extension.Equals(".wim"))
+                if (new FileInfo(textBoxWIMImagePath.Text).Extension.Equals(".wim", StringComparison.OrdinalIgnoreCase))
                 {
                     buttonStart.Enabled = true;
                 }

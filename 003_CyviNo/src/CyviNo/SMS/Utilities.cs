@@ -52,13 +52,11 @@ namespace CyviNo.SMS
 				string path = null;
 
 				try {
-					// The using statement disposes the key from one getter call, but the next line
-					// calls the getter again and opens a new key. That second key is not disposed
-					// by this using block.
-					using(ConfigMgr_REGKEY) {
+					// The using statement disposes the key from the one getter call.
+					using(RegistryKey key = ConfigMgr_REGKEY) {
 						// Any registry failure is swallowed below, so callers get null both when
 						// the value is missing and when the lookup throws.
-						path = (string)ConfigMgr_REGKEY?.OpenSubKey("Setup")?.GetValue("UI Installation Directory");
+						path = (string)key?.OpenSubKey("Setup")?.GetValue("UI Installation Directory");
 					}
 				} catch(Exception) { }
 
@@ -74,8 +72,8 @@ namespace CyviNo.SMS
 				string server = null;
 
 				try {
-					using(ConfigMgr_REGKEY) {
-						server = (string)ConfigMgr_REGKEY?.OpenSubKey("AdminUI")?.OpenSubKey("Connection")?.GetValue("Server");
+					using(RegistryKey key = ConfigMgr_REGKEY) {
+						server = (string)key?.OpenSubKey("AdminUI")?.OpenSubKey("Connection")?.GetValue("Server");
 					}
 				} catch(Exception) { }
 
@@ -164,8 +162,8 @@ namespace CyviNo.SMS
 				string domain = null;
 
 				try {
-					using(SMS_REGKEY) {
-						domain = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Domain");
+					using(RegistryKey key = SMS_REGKEY) {
+						domain = (string)key?.OpenSubKey("Identification")?.GetValue("Domain");
 					}
 				} catch(Exception) { }
 
@@ -181,8 +179,8 @@ namespace CyviNo.SMS
 				string path = null;
 
 				try {
-					using(SMS_REGKEY) {
-						path = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Installation Directory");
+					using(RegistryKey key = SMS_REGKEY) {
+						path = (string)key?.OpenSubKey("Identification")?.GetValue("Installation Directory");
 					}
 				} catch(Exception) { }
 
@@ -198,8 +196,8 @@ namespace CyviNo.SMS
 				string server = null;
 
 				try {
-					using(SMS_REGKEY) {
-						server = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Parent Server");
+					using(RegistryKey key = SMS_REGKEY) {
+						server = (string)key?.OpenSubKey("Identification")?.GetValue("Parent Server");
 					}
 				} catch(Exception) { }
 
@@ -215,8 +213,8 @@ namespace CyviNo.SMS
 				string code = null;
 
 				try {
-					using(SMS_REGKEY) {
-						code = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Parent Site Code");
+					using(RegistryKey key = SMS_REGKEY) {
+						code = (string)key?.OpenSubKey("Identification")?.GetValue("Parent Site Code");
 					}
 				} catch(Exception) { }
 
@@ -232,8 +230,8 @@ namespace CyviNo.SMS
 				string server = null;
 
 				try {
-					using(SMS_REGKEY) {
-						server = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Server");
+					using(RegistryKey key = SMS_REGKEY) {
+						server = (string)key?.OpenSubKey("Identification")?.GetValue("Server");
 					}
 				} catch(Exception) { }
 
@@ -249,8 +247,8 @@ namespace CyviNo.SMS
 				string code = null;
 
 				try {
-					using(SMS_REGKEY) {
-						code = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Site Code");
+					using(RegistryKey key = SMS_REGKEY) {
+						code = (string)key?.OpenSubKey("Identification")?.GetValue("Site Code");
 					}
 				} catch(Exception) { }
 
@@ -266,8 +264,8 @@ namespace CyviNo.SMS
 				string id = null;
 
 				try {
-					using(SMS_REGKEY) {
-						id = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Site ID");
+					using(RegistryKey key = SMS_REGKEY) {
+						id = (string)key?.OpenSubKey("Identification")?.GetValue("Site ID");
 					}
 				} catch(Exception) { }
 
@@ -283,8 +281,8 @@ namespace CyviNo.SMS
 				string name = null;
 
 				try {
-					using(SMS_REGKEY) {
-						name = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Site Name");
+					using(RegistryKey key = SMS_REGKEY) {
+						name = (string)key?.OpenSubKey("Identification")?.GetValue("Site Name");
 					}
 				} catch(Exception) { }
 
@@ -300,11 +298,11 @@ namespace CyviNo.SMS
 				string number = null;
 
 				try {
-					using(SMS_REGKEY) {
+					using(RegistryKey key = SMS_REGKEY) {
 						// GetValue's result is turned into a string with ToString instead of cast,
 						// so a non-string value type works. If the value is missing, ToString
 						// throws on null, and the catch turns that into a null result.
-						number = SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Site Number").ToString();
+						number = key?.OpenSubKey("Identification")?.GetValue("Site Number").ToString();
 					}
 				} catch(Exception) { }
 
@@ -320,8 +318,8 @@ namespace CyviNo.SMS
 				string server = null;
 
 				try {
-					using(SMS_REGKEY) {
-						server = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Site Server");
+					using(RegistryKey key = SMS_REGKEY) {
+						server = (string)key?.OpenSubKey("Identification")?.GetValue("Site Server");
 					}
 				} catch(Exception) { }
 
@@ -337,8 +335,8 @@ namespace CyviNo.SMS
 				string domain = null;
 
 				try {
-					using(SMS_REGKEY) {
-						domain = (string)SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Site Server Domain");
+					using(RegistryKey key = SMS_REGKEY) {
+						domain = (string)key?.OpenSubKey("Identification")?.GetValue("Site Server Domain");
 					}
 				} catch(Exception) { }
 
@@ -357,10 +355,10 @@ namespace CyviNo.SMS
 				string type = null;
 
 				try {
-					using(SMS_REGKEY) {
+					using(RegistryKey key = SMS_REGKEY) {
 						// ToString is used as with Site Number, so a numeric registry value comes
 						// back as text such as "2", which SMS_GetSiteTypeLabel expects.
-						type = SMS_REGKEY?.OpenSubKey("Identification")?.GetValue("Site Type").ToString();
+						type = key?.OpenSubKey("Identification")?.GetValue("Site Type").ToString();
 					}
 				} catch(Exception) { }
 
@@ -376,8 +374,8 @@ namespace CyviNo.SMS
 				string version = null;
 
 				try {
-					using(SMS_REGKEY) {
-						version = (string)SMS_REGKEY?.OpenSubKey("Setup")?.GetValue("Full Version");
+					using(RegistryKey key = SMS_REGKEY) {
+						version = (string)key?.OpenSubKey("Setup")?.GetValue("Full Version");
 					}
 				} catch(Exception) { }
 

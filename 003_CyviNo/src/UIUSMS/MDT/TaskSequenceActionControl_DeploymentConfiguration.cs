@@ -84,7 +84,7 @@ namespace UIUSMS.MDT
 			if (!string.IsNullOrEmpty(this.textBoxCALVENIXRepositoryPath.Text)) {
 				var sb = new StringBuilder();
 
-				sb.Append(Path.Combine(this.textBoxCALVENIXRepositoryPath.Text, "%PROCESSOR_ARCHITECTURE%\\uiuprep.exe"));
+				sb.AppendFormat("\"{0}\"", Path.Combine(this.textBoxCALVENIXRepositoryPath.Text, "%PROCESSOR_ARCHITECTURE%\\uiuprep.exe"));
 				sb.Append(" -run");
 				sb.AppendFormat(" -licensekey \"{0}\"", base.PropertyManager["CALVENIX_LicenseKey"].StringValue);
 
@@ -117,7 +117,8 @@ namespace UIUSMS.MDT
 				if (selectedPath.Substring(1, 2).Equals(":\\")) {
 					var path = selectedPath.Substring(3, selectedPath.Length - 3);
 					
-					selectedPath = string.Format("\\\\{0}\\{1}", NetworkUtilities.GetLocalFQDN(), path); 
+					// A mapped network drive stands for its remote share, a local drive for this machine.
+					selectedPath = new DriveInfo(selectedPath).DriveType == DriveType.Network ? NetworkUtilities.ConvertPathToUNC(selectedPath) : string.Format("\\\\{0}\\{1}", NetworkUtilities.GetLocalFQDN(), path); 
 				}
 				
                 this.textBoxCALVENIXRepositoryPath.Text = selectedPath; 
