@@ -163,11 +163,13 @@ namespace CALVENIX.Sysprep
         /// </summary>
         public SysprepBase()
         {
-            // Both fixed lists are built in the base constructor, which runs before any derived
-            // constructor body. Derived constructors can therefore already read INFTimeZones and
-            // XMLTimeZones. The two calls are independent, so their order does not matter.
+            // Both fixed lists and the registry's list are built in the base constructor, which
+            // runs before any derived constructor body. Derived constructors can therefore already
+            // read INFTimeZones, XMLTimeZones and TimeZones. The calls are independent, so their
+            // order does not matter.
             InitializeXPTimeZones();
             InitializeXMLTimeZones();
+            InitializeTimeZoneInfo();
         }
 
         /// <summary>
@@ -436,8 +438,7 @@ namespace CALVENIX.Sysprep
         private void InitializeTimeZoneInfo()
         {
             // This replaces any earlier list, so each call reflects the registry at that moment.
-            // TimeZones stays null until this method has run, because the constructor does not
-            // call it.
+            // The constructor calls it, so TimeZones is never null.
             TimeZones = new List<TimeZoneInfo>();
             // The whole list comes from the registry of the running machine, not from the fixed
             // tables below. It therefore only shows the zones installed here.

@@ -38,14 +38,15 @@ namespace CALVENIX.Sysprep
         public override string RegisteredOrganization { get { var returnString = (string)Get("OrgName"); return returnString == null ? string.Empty : returnString; } set { if (value != null && value != string.Empty) Upsert("[UserData]", "OrgName", value); else Remove("OrgName"); NotifyPropertyChanged(null); } }
         public override string ProductKey { get { var returnString = (string)Get("ProductID"); return returnString == null ? string.Empty : returnString; } set { if (value != null && value != string.Empty) Upsert("[UserData]", "ProductID", value); else Remove("ProductID"); NotifyPropertyChanged(null); } }
         /// <summary>
-        /// Each part is the n-th '-' separated piece of ProductID. Setting one part rebuilds the
-        /// key from all five. Setting part 1 to "AAAAA" on an empty key stores "AAAAA----".
+        /// Each part is the n-th '-' separated piece of ProductID, empty when the key has fewer
+        /// pieces. Setting one part rebuilds the key from all five. Setting part 1 to "AAAAA" on
+        /// an empty key stores "AAAAA----".
         /// </summary>
-        public override string ProductKey1 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : ProductKey.Split('-')[0]; } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", value, ProductKey2, ProductKey3, ProductKey4, ProductKey5); NotifyPropertyChanged(null); } }
-        public override string ProductKey2 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : ProductKey.Split('-')[1]; } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", ProductKey1, value, ProductKey3, ProductKey4, ProductKey5); NotifyPropertyChanged(null); } }
-        public override string ProductKey3 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : ProductKey.Split('-')[2]; } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", ProductKey1, ProductKey2, value, ProductKey4, ProductKey5); NotifyPropertyChanged(null); } }
-        public override string ProductKey4 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : ProductKey.Split('-')[3]; } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", ProductKey1, ProductKey2, ProductKey3, value, ProductKey5); NotifyPropertyChanged(null); } }
-        public override string ProductKey5 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : ProductKey.Split('-')[4]; } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", ProductKey1, ProductKey2, ProductKey3, ProductKey4, value); NotifyPropertyChanged(null); } }
+        public override string ProductKey1 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : (ProductKey.Split('-').ElementAtOrDefault(0) ?? string.Empty); } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", value, ProductKey2, ProductKey3, ProductKey4, ProductKey5); NotifyPropertyChanged(null); } }
+        public override string ProductKey2 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : (ProductKey.Split('-').ElementAtOrDefault(1) ?? string.Empty); } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", ProductKey1, value, ProductKey3, ProductKey4, ProductKey5); NotifyPropertyChanged(null); } }
+        public override string ProductKey3 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : (ProductKey.Split('-').ElementAtOrDefault(2) ?? string.Empty); } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", ProductKey1, ProductKey2, value, ProductKey4, ProductKey5); NotifyPropertyChanged(null); } }
+        public override string ProductKey4 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : (ProductKey.Split('-').ElementAtOrDefault(3) ?? string.Empty); } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", ProductKey1, ProductKey2, ProductKey3, value, ProductKey5); NotifyPropertyChanged(null); } }
+        public override string ProductKey5 { get { return string.IsNullOrEmpty(ProductKey) ? string.Empty : (ProductKey.Split('-').ElementAtOrDefault(4) ?? string.Empty); } set { ProductKey = string.Format("{0}-{1}-{2}-{3}-{4}", ProductKey1, ProductKey2, ProductKey3, ProductKey4, value); NotifyPropertyChanged(null); } }
         public override bool AutoLogon { get { return false; } set { } }
         public override string AutoLogonUserName { get { return null; } set { } }
         public override string AutoLogonUserPassword { get { return null; } set { } }
