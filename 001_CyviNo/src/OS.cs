@@ -596,11 +596,11 @@ namespace CyviNo
             }
 
             // Initialize internal defaults for platforms and processor arch (x64 and proc arch override)
-            OS.SYSTEM_INFO sysa = default(OS.SYSTEM_INFO);
+            SYSTEM_INFO systemInfo = default(SYSTEM_INFO);
             // Must run before the version switch because SystemTypeString reads _platform while
             // building the name.
-            OS.GetNativeSystemInfo(ref sysa);
-            switch (sysa.wProcessorArchitecture)
+            GetNativeSystemInfo(ref systemInfo);
+            switch (systemInfo.wProcessorArchitecture)
             {
                 case PROCESSOR_ARCHITECTURE_IA64:
                     _platform = PlatformType.IA64;

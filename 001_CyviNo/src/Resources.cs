@@ -49,7 +49,7 @@ namespace CyviNo {
 			Ping awsPing;
 			PingReply awsReply, awsEUReply;
 			Uri vcredistUri;
-			String s3USUrlBase, resourcesDownloadPath;
+			String s3UrlBase, resourcesDownloadPath;
 			ManualResetEvent downloadComplete;
 			Exception downloadError;
 			WebClient webClient;
@@ -77,11 +77,11 @@ namespace CyviNo {
 				if (awsEUReply.Status != IPStatus.Success || (awsReply.Status == IPStatus.Success && awsReply.RoundtripTime <= awsEUReply.RoundtripTime)) {
 					if (callback != null)
 						callback(0, 0, false, "Sourcing file(s) from S3 US.");
-					s3USUrlBase = s3USDownloadUrlBase;
+					s3UrlBase = s3USDownloadUrlBase;
 				} else {
 					if (callback != null)
 						callback(0, 0, false, "Sourcing file(s) from S3 EU.");
-					s3USUrlBase = s3EUDownloadUrlBase;
+					s3UrlBase = s3EUDownloadUrlBase;
 				}
 			} catch (Exception ex) {
 				if (callback != null)
@@ -89,7 +89,7 @@ namespace CyviNo {
 				return false;
 			}
 			
-			vcredistUri = new Uri(string.Format(s3USUrlBase + @"MSVC140/vc_redist.x{0}.exe", Environment.Is64BitOperatingSystem ? "64" : "86"));
+			vcredistUri = new Uri(string.Format(s3UrlBase + @"MSVC140/vc_redist.x{0}.exe", Environment.Is64BitOperatingSystem ? "64" : "86"));
 			webClient = new WebClient();
 
 			downloadComplete = new ManualResetEvent(false);

@@ -37,16 +37,16 @@ namespace CyviNo.Azure
             {
                 InitializeContainerBySharedAccountSignature(SAS_CALVENIX);
 
-                var a = new List<CloudBlockBlob>();
+                var blobs = new List<CloudBlockBlob>();
 
                 // A flat listing with metadata fills Metadata on each blob, which the filters and
                 // version lookup read without calling FetchAttributes.
-                foreach (var temp in Container.GetDirectoryReference("uiuprep").ListBlobs(true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
+                foreach (var item in Container.GetDirectoryReference("uiuprep").ListBlobs(true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
                 {
-                    a.Add(temp as CloudBlockBlob);
+                    blobs.Add(item as CloudBlockBlob);
                 }
 
-                return a;
+                return blobs;
             }
         }
 
@@ -74,14 +74,14 @@ namespace CyviNo.Azure
             {
                 InitializeContainerBySharedAccountSignature(SAS_CALVENIX);
 
-                var a = new List<CloudBlockBlob>();
+                var blobs = new List<CloudBlockBlob>();
 
-                foreach (var temp in Container.GetDirectoryReference("uiupm").ListBlobs(true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
+                foreach (var item in Container.GetDirectoryReference("uiupm").ListBlobs(true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
                 {
-                    a.Add(temp as CloudBlockBlob);
+                    blobs.Add(item as CloudBlockBlob);
                 }
 
-                return a;
+                return blobs;
             }
         }
 
@@ -91,14 +91,14 @@ namespace CyviNo.Azure
             {
                 InitializeContainerBySharedAccountSignature(SAS_CALVENIX);
 
-                var a = new List<CloudBlockBlob>();
+                var blobs = new List<CloudBlockBlob>();
 
-                foreach (var temp in Container.GetDirectoryReference("calvenix5").ListBlobs(true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
+                foreach (var item in Container.GetDirectoryReference("calvenix5").ListBlobs(true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
                 {
-                    a.Add(temp as CloudBlockBlob);
+                    blobs.Add(item as CloudBlockBlob);
                 }
 
-                return a;
+                return blobs;
             }
         }
 
@@ -108,14 +108,14 @@ namespace CyviNo.Azure
             {
                 InitializeContainerBySharedAccountSignature(SAS_PUBLIC);
 
-                var a = new List<CloudBlockBlob>();
+                var blobs = new List<CloudBlockBlob>();
 
-                foreach (var temp in Container.GetDirectoryReference("Sysprep Assistant").ListBlobs(true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
+                foreach (var item in Container.GetDirectoryReference("Sysprep Assistant").ListBlobs(true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
                 {
-                    a.Add(temp as CloudBlockBlob);
+                    blobs.Add(item as CloudBlockBlob);
                 }
 
-                return a;
+                return blobs;
             }
         }
 
@@ -125,15 +125,15 @@ namespace CyviNo.Azure
             {
                 InitializeContainerBySharedAccountSignature(SAS_DRIVERUDBS);
 
-                var a = new List<CloudBlockBlob>();
+                var blobs = new List<CloudBlockBlob>();
 
                 // The whole container is listed with no directory prefix.
-                foreach (var temp in Container.ListBlobs(null, true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
+                foreach (var item in Container.ListBlobs(null, true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.Metadata))
                 {
-                    a.Add(temp as CloudBlockBlob);
+                    blobs.Add(item as CloudBlockBlob);
                 }
 
-                return a;
+                return blobs;
             }
         }
 
@@ -143,16 +143,16 @@ namespace CyviNo.Azure
             {
                 InitializeContainerBySharedAccountSignature(SAS_DRIVERFILES);
 
-                var a = new List<CloudBlockBlob>();
+                var blobs = new List<CloudBlockBlob>();
 
                 // With BlobListingDetails.None, Metadata stays empty, so metadata filters return
                 // nothing for these blobs and GetBlobVersion returns null.
-                foreach (var temp in Container.ListBlobs(null, true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.None))
+                foreach (var item in Container.ListBlobs(null, true, Microsoft.WindowsAzure.Storage.Blob.BlobListingDetails.None))
                 {
-                    a.Add(temp as CloudBlockBlob);
+                    blobs.Add(item as CloudBlockBlob);
                 }
 
-                return a;
+                return blobs;
             }
         }
 
@@ -170,9 +170,9 @@ namespace CyviNo.Azure
 
             foreach (var cbb in cloudBlockBlobs)
             {
-                foreach (var temp in cbb.Metadata)
+                foreach (var metadata in cbb.Metadata)
                 {
-                    if (metadataKey.Equals(temp.Key, StringComparison.InvariantCultureIgnoreCase) && metadataValue.Equals(temp.Value, StringComparison.InvariantCultureIgnoreCase))
+                    if (metadataKey.Equals(metadata.Key, StringComparison.InvariantCultureIgnoreCase) && metadataValue.Equals(metadata.Value, StringComparison.InvariantCultureIgnoreCase))
                     {
                         result.Add(cbb);
                     }
@@ -189,27 +189,27 @@ namespace CyviNo.Azure
         /// </summary>
         public List<CloudBlockBlob> FilterBlobsByMetadataReleaseChannel(List<CloudBlockBlob> cloudBlockBlobs, ReleaseChannels releaseChannel)
         {
-            var b100 = FilterBlobsByMetadataKeyValue(cloudBlockBlobs, "ReleaseChannel", ReleaseChannels.Development.GetDescription());
-            var b50 = FilterBlobsByMetadataKeyValue(cloudBlockBlobs, "ReleaseChannel", ReleaseChannels.Beta.GetDescription());
-            var b0 = FilterBlobsByMetadataKeyValue(cloudBlockBlobs, "ReleaseChannel", ReleaseChannels.Stable.GetDescription());
+            var developmentBlobs = FilterBlobsByMetadataKeyValue(cloudBlockBlobs, "ReleaseChannel", ReleaseChannels.Development.GetDescription());
+            var betaBlobs = FilterBlobsByMetadataKeyValue(cloudBlockBlobs, "ReleaseChannel", ReleaseChannels.Beta.GetDescription());
+            var stableBlobs = FilterBlobsByMetadataKeyValue(cloudBlockBlobs, "ReleaseChannel", ReleaseChannels.Stable.GetDescription());
             var result = new List<CloudBlockBlob>();
 
             switch (releaseChannel)
             {
                 case ReleaseChannels.Development:
-                    result.AddRange(b100);
-                    result.AddRange(b50);
-                    result.AddRange(b0);
+                    result.AddRange(developmentBlobs);
+                    result.AddRange(betaBlobs);
+                    result.AddRange(stableBlobs);
                     break;
                 case ReleaseChannels.Beta:
-                    result.AddRange(b50);
-                    result.AddRange(b0);
+                    result.AddRange(betaBlobs);
+                    result.AddRange(stableBlobs);
                     break;
                 // Any other value, including None, All or a combination of flags, gets only Stable
                 // blobs.
                 default:
                 case ReleaseChannels.Stable:
-                    result.AddRange(b0);
+                    result.AddRange(stableBlobs);
                     break;
             }
 

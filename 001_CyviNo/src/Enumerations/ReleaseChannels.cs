@@ -9,9 +9,6 @@ namespace CyviNo.Enumerations
         Development = 1,
         Beta = 2,
         Stable = 4,
-        /// <summary>
-        /// All is Development, Beta and Stable together, which is 1 + 2 + 4 = 7.
-        /// </summary>
-        All = 7
+        All = Development | Beta | Stable
     }
 }

@@ -323,7 +323,6 @@ namespace CyviNo.Repository
 
             // Analyze Database(s) Metadata
             int count = 0;
-            ParallelProgressManager ppm = new ParallelProgressManager();
             Parallel.ForEach(Databases, new ParallelOptions { MaxDegreeOfParallelism = RepositoryManager2.Instance.BbRegistry.Multithreaded ? -1 : 1 }, (database) => {
                 database.Analyze_Metadata();
                 ReportProgress(System.Threading.Interlocked.Increment(ref count), Databases.Count, false, "Analyzing Database(s) Metadata... " + Misc.FormatProgress(count, Databases.Count));
@@ -427,7 +426,7 @@ namespace CyviNo.Repository
             List<FileInfo> discoveryToolAnalysesFileInfo = DirectoryInfo_DiscoveryTool.GetFiles("*.uiudt", SearchOption.TopDirectoryOnly).ToList();
             foreach (FileInfo analysisFileInfo in discoveryToolAnalysesFileInfo)
             {
-                DiscoveryToolAnalysis analysis = new DiscoveryToolAnalysis();
+                DiscoveryToolAnalysis analysis;
                 string[] analysisFileName = analysisFileInfo.Name.Split(new string[] { " - " }, StringSplitOptions.None);
                 if (analysisFileName.Length == 3)
                 {

@@ -13,7 +13,7 @@ namespace CyviNo.UI
 				count = 1L;
 				total = 1L;
 			}
-			return $"{$"{count:n0}"} / {$"{total:n0}"} ({Utility.Math.Percentage(count, total)}%)";
+			return $"{count:n0} / {total:n0} ({Utility.Math.Percentage(count, total)}%)";
 		}
 	}
 }

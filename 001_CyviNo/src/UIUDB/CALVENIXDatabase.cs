@@ -744,23 +744,23 @@ namespace CyviNo.UIUDB
                             + "ON DMPOperatingSystems.ID = VersionDriverOperatingSystems.OperatingSystemID "
                         + "WHERE DMPOperatingSystems.IsSupported = 1";
 
-            using (var c = _sqlCmd.ExecuteReader())
+            using (var reader = _sqlCmd.ExecuteReader())
             {
                 // With no matching rows the list is returned empty, and a later data load inserts
                 // nothing.
-                if (c.HasRows)
+                if (reader.HasRows)
                 {
-                    while (c.Read())
+                    while (reader.Read())
                     {
                         list.Add(new SupportFileInfo
                         {
-                            id = c.GetDecimal(0),
-                            compressedFileLength = c.GetInt32(1),
-                            relativeFilePath = c.GetString(2)
+                            id = reader.GetDecimal(0),
+                            compressedFileLength = reader.GetInt32(1),
+                            relativeFilePath = reader.GetString(2)
                         });
                     }
                 }
-                c.Close();
+                reader.Close();
             }
 
             // An empty message with indeterminate false ends the busy state shown while the query

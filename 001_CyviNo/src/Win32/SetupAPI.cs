@@ -105,11 +105,11 @@ namespace CyviNo.Win32
 		{
 			public uint cbSize;
 
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
 			public string CatalogFile;
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
 			public string DigitalSigner;
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
 			public string DigitalSignerVersion;
 		}
 

@@ -738,15 +738,14 @@ namespace CyviNo.Dat
 		/// </summary>
 		public DatResultCode Merge(DriverUdb fromUdb, SqlCeUdbProgressDelegate progCallback)
 		{
-			DriverUdb th = this;
-			if (!th.Version.Equals(fromUdb.Version))
+			if (!this.Version.Equals(fromUdb.Version))
 			{
-				th._lastErrorMsg = string.Format("Invalid Operation, can only perform this operation on identical version UDBs. this:{0}, that:{1}", th.Version.ToString(), fromUdb.Version.ToString());
+				_lastErrorMsg = string.Format("Invalid Operation, can only perform this operation on identical version UDBs. this:{0}, that:{1}", this.Version.ToString(), fromUdb.Version.ToString());
 				return DatResultCode.InvalidOperation;
 			}
-			if (th.IsTrial || fromUdb.IsTrial)
+			if (IsTrial || fromUdb.IsTrial)
 			{
-				th._lastErrorMsg = "Invalid Operation, cannot perform an Upgrade/Merge on or from a Trial UDB.";
+				_lastErrorMsg = "Invalid Operation, cannot perform an Upgrade/Merge on or from a Trial UDB.";
 				return DatResultCode.InvalidOperation;
 			}
 
@@ -761,7 +760,7 @@ namespace CyviNo.Dat
 			int tablesCompleted = 0;
 
 			// Merge OperatingSystems FROM this.  Add all NEW rows.
-			result = th.MergeTableOperatingSystems(fromUdb);
+			result = MergeTableOperatingSystems(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -769,7 +768,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge Drivers FROM this.  Add all NEW rows.
-			result = th.MergeTableDrivers(fromUdb);
+			result = MergeTableDrivers(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -777,7 +776,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge SupportFiles FROM this.  Add all NEW rows.
-			result = th.MergeTableSupportFiles(fromUdb);
+			result = MergeTableSupportFiles(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -785,7 +784,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge Hardware FROM this.  Add all NEW rows.
-			result = th.MergeTableHardware(fromUdb);
+			result = MergeTableHardware(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -793,7 +792,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge DriverOperatingSystems FROM this.  Add all NEW rows.
-			result = th.MergeTableDriverOperatingSystems(fromUdb);
+			result = MergeTableDriverOperatingSystems(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -801,7 +800,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge DriverOperatingSystemTriggers FROM this.  Add all NEW rows.
-			result = th.MergeTableDriverOsTriggers(fromUdb);
+			result = MergeTableDriverOsTriggers(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -809,7 +808,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge DriverSupporrtFiles FROM this.  Add all NEW rows.
-			result = th.MergeTableDriverSupportFiles(fromUdb);
+			result = MergeTableDriverSupportFiles(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -817,7 +816,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge DriverHardware FROM this.  Add all NEW rows.
-			result = th.MergeTableDriverHardware(fromUdb);
+			result = MergeTableDriverHardware(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -825,7 +824,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge PreinstallDrivers FROM this.  Add all NEW rows.
-			result = th.MergeTablePreinstallDrivers(fromUdb);
+			result = MergeTablePreinstallDrivers(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -833,7 +832,7 @@ namespace CyviNo.Dat
 				progCallback((100 * tablesCompleted / tableCount), null);
 
 			// Merge PreinstallSystemDrivers FROM this.  Add all NEW rows.
-			result = th.MergeTablePreinstallSystemDrivers(fromUdb);
+			result = MergeTablePreinstallSystemDrivers(fromUdb);
 			if (result != DatResultCode.NoError)
 				return result;
 			tablesCompleted++;
@@ -938,18 +937,16 @@ namespace CyviNo.Dat
 			SqlCeDataReader dr = null;
 			try
 			{
-				DateTime dtstart = System.DateTime.Now;
-
 				fromCmd = fromUdb.DbConnection.CreateCommand();
 				fromCmd.CommandText = "Drivers";
 				fromCmd.CommandType = CommandType.TableDirect;
 				dr = fromCmd.ExecuteReader(CommandBehavior.CloseConnection);
-				int skippedCount = 0;
+				int recordCount = 0;
 				int addedCount = 0;
 
 				while (dr.Read())
 				{
-					++skippedCount;
+					++recordCount;
 
 					int id = (int)dr["ID"];
 
@@ -1215,8 +1212,6 @@ namespace CyviNo.Dat
 			SqlCeDataReader dr = null;
 			try
 			{
-				DateTime dtstart = System.DateTime.Now;
-
 				fromCmd = fromUdb.DbConnection.CreateCommand();
 				fromCmd.CommandText = "SupportFiles";
 				fromCmd.CommandType = CommandType.TableDirect;
@@ -1322,18 +1317,18 @@ namespace CyviNo.Dat
 
 					// NOTE: this method actually checks for duplicates in this UDB.
 					int driverId = (int)dr["DriverId"];
-					int osId = (int)dr["SupportFileId"];
+					int supportFileId = (int)dr["SupportFileId"];
 					string pkgPath = (string)dr["IntraDriverPkgPath"];
 
-					if (QueryTableForExistance("DriverSupportFiles", string.Format("WHERE (DriverId = {0}) AND (SupportFileId = {1}) AND (IntraDriverPkgPath = '{2}')", driverId, osId, EscapeSqlLiteral(pkgPath))) >= 1)
+					if (QueryTableForExistance("DriverSupportFiles", string.Format("WHERE (DriverId = {0}) AND (SupportFileId = {1}) AND (IntraDriverPkgPath = '{2}')", driverId, supportFileId, EscapeSqlLiteral(pkgPath))) >= 1)
 						continue;  // We've already got this item, skip it.
 
 					toCmd.Parameters["@driverid"].Value = driverId;
-					toCmd.Parameters["@sfid"].Value = osId;
+					toCmd.Parameters["@sfid"].Value = supportFileId;
 					toCmd.Parameters["@path"].Value = pkgPath;
 					if (toCmd.ExecuteNonQuery() != 1)
 					{
-						_lastErrorMsg = string.Format("SQL CE INSERT failed on table DriverSupportFiles for DriverID {0}, SupporFileID {1}, PkgPath {2}", driverId, osId, pkgPath);
+						_lastErrorMsg = string.Format("SQL CE INSERT failed on table DriverSupportFiles for DriverID {0}, SupporFileID {1}, PkgPath {2}", driverId, supportFileId, pkgPath);
 						return DatResultCode.InvalidOperation;
 					}
 					++addedCount;
