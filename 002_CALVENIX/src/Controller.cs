@@ -136,8 +136,7 @@ namespace CALVENIX
         {
             get
             {
-                var vi = System.Diagnostics.FileVersionInfo.GetVersionInfo(ExecutionPath);
-                return vi.FileVersion;
+                return System.Diagnostics.FileVersionInfo.GetVersionInfo(ExecutionPath).FileVersion;
             }
         }
 

@@ -339,13 +339,13 @@ namespace CALVENIX.Controls
 			}
 
 			FileInfo impFI = null;
-			using(OpenFileDialog folderBrowserDialog1 = new OpenFileDialog())
+			using(OpenFileDialog openFileDialog = new OpenFileDialog())
 			{
-				folderBrowserDialog1.Title = $"Select a CALVENIX Repository";
-				folderBrowserDialog1.Filter = $"CALVENIX Repository|*.imp";
-				if(folderBrowserDialog1.ShowDialog() == DialogResult.OK)
+				openFileDialog.Title = $"Select a CALVENIX Repository";
+				openFileDialog.Filter = $"CALVENIX Repository|*.imp";
+				if(openFileDialog.ShowDialog() == DialogResult.OK)
 				{
-					impFI = new FileInfo(folderBrowserDialog1.FileName);
+					impFI = new FileInfo(openFileDialog.FileName);
 				}
 				else
 				{

@@ -120,9 +120,9 @@ namespace CALVENIX.Sysprep
         }
         public override void SetCurrentTimeZone()
         { 
-            var tzDisplay = GetCurrentSystemTimeZone();
+            var tzStd = GetCurrentSystemTimeZone();
             foreach (var tz in INFTimeZones)
-                if (tz.Std.Equals(tzDisplay, System.StringComparison.CurrentCultureIgnoreCase))
+                if (tz.Std.Equals(tzStd, System.StringComparison.CurrentCultureIgnoreCase))
                     TimeZone = tz.Display;
         }
         #endregion

@@ -124,34 +124,34 @@ namespace CALVENIX.WIM
 			WIMFI			= null;
 			MountDI			= null;
 
-			FileInfo	WIM40FI = new FileInfo(wimPath);
-			DirectoryInfo	WIM40DI = new DirectoryInfo(mountDir);
+			FileInfo	wimFile = new FileInfo(wimPath);
+			DirectoryInfo	mountDirectory = new DirectoryInfo(mountDir);
 
 			//Check paths, fail if they do not exist.
-			if ( !WIM40FI.Exists )
+			if ( !wimFile.Exists )
 			{
-				Log?.Write(TextLog2.LogLevels.ERROR, $"The provided .WIM image path does not exist: \"{WIM40FI.FullName}\"");
+				Log?.Write(TextLog2.LogLevels.ERROR, $"The provided .WIM image path does not exist: \"{wimFile.FullName}\"");
 				Log?.Write();
 				Log?.RestoreIndent();
 				return false;
 			}
 
 			//If the mount directory already exists, clean up the existing mount directory.
-			if ( WIM40DI.Exists )
+			if ( mountDirectory.Exists )
 			{
 				Log?.Write(TextLog2.LogLevels.WARNING, "The provided Mount directory already exists. It is being removed to prepare a clean Mount directory.");
 				// Recursive delete: anything left in the mount directory is lost. This throws if
 				// the directory or a file in it is in use.
-				WIM40DI.Delete(true);
+				mountDirectory.Delete(true);
 			}
 
 			// DismApi.MountImage needs an existing, empty directory. The recursive delete above
 			// plus this Create guarantees that.
-			WIM40DI.Create();
+			mountDirectory.Create();
 			
 			//Update our internal state.
-			WIMFI		= WIM40FI;
-			MountDI		= WIM40DI;
+			WIMFI		= wimFile;
+			MountDI		= mountDirectory;
 
 			WIMSelected = true;
 

@@ -198,30 +198,30 @@ namespace CALVENIX.WIM
 			// Copy boot.wim into directory
 			System.IO.File.Copy(Path.Combine(WinPERootDI.FullName, @"winpe.wim"), Path.Combine(WinPERootDI.FullName, @"ISO\sources\boot.wim"), true);
 
-			using (Process o = new())
+			using (Process proc = new())
 			{
-				o.StartInfo.FileName = @"cmd.exe";
-				o.StartInfo.RedirectStandardInput = true;
-				o.StartInfo.RedirectStandardOutput = true;
-				o.StartInfo.RedirectStandardError = true;
-				o.StartInfo.UseShellExecute = false;
-				o.StartInfo.CreateNoWindow = true;
-				o.Start();
+				proc.StartInfo.FileName = @"cmd.exe";
+				proc.StartInfo.RedirectStandardInput = true;
+				proc.StartInfo.RedirectStandardOutput = true;
+				proc.StartInfo.RedirectStandardError = true;
+				proc.StartInfo.UseShellExecute = false;
+				proc.StartInfo.CreateNoWindow = true;
+				proc.Start();
 				// Output is read as it comes, so oscdimg never blocks on a full pipe.
-				o.BeginOutputReadLine();
-				o.BeginErrorReadLine();
+				proc.BeginOutputReadLine();
+				proc.BeginErrorReadLine();
 				// pesetenv.cmd runs inside the same cmd session so that oscdimg is found on the
 				// PATH it sets for the following command.
-				o.StandardInput.WriteLine(string.Format("\"{0}\"", Path.Combine(WAIKDIToolsPETools.FullName, "pesetenv.cmd")));
-				o.StandardInput.WriteLine(string.Format(@"oscdimg -n -b""{0}"" ""{1}"" ""{2}""", Path.Combine(WinPERootDI.FullName, "etfsboot.com"), Path.Combine(WinPERootDI.FullName, @"ISO"), isoOutputPath));
-				o.StandardInput.WriteLine("exit %ERRORLEVEL%");
+				proc.StandardInput.WriteLine(string.Format("\"{0}\"", Path.Combine(WAIKDIToolsPETools.FullName, "pesetenv.cmd")));
+				proc.StandardInput.WriteLine(string.Format(@"oscdimg -n -b""{0}"" ""{1}"" ""{2}""", Path.Combine(WinPERootDI.FullName, "etfsboot.com"), Path.Combine(WinPERootDI.FullName, @"ISO"), isoOutputPath));
+				proc.StandardInput.WriteLine("exit %ERRORLEVEL%");
 				// cmd exits with the code of oscdimg.
-				o.WaitForExit();
-				if (o.ExitCode != 0)
+				proc.WaitForExit();
+				if (proc.ExitCode != 0)
 				{
 					if (Log != null)
 					{
-						Log.Write(TextLog2.LogLevels.ERROR, "Creating .ISO Media failed: " + o.ExitCode.ToString());
+						Log.Write(TextLog2.LogLevels.ERROR, "Creating .ISO Media failed: " + proc.ExitCode.ToString());
 						Log.RestoreIndent();
 						Log.Write();
 					}
@@ -306,58 +306,58 @@ namespace CALVENIX.WIM
 				partitionSize = (int)((driveInfo.TotalSize / 1024) / 1024);
 			}
 
-			using (Process o = new())
+			using (Process proc = new())
 			{
-				o.StartInfo.FileName = @"diskpart.exe";
-				o.StartInfo.RedirectStandardInput = true;
-				o.StartInfo.RedirectStandardOutput = true;
-				o.StartInfo.RedirectStandardError = true;
-				o.StartInfo.UseShellExecute = false;
-				o.StartInfo.CreateNoWindow = true;
-				o.ErrorDataReceived += (object sender, DataReceivedEventArgs e) =>
+				proc.StartInfo.FileName = @"diskpart.exe";
+				proc.StartInfo.RedirectStandardInput = true;
+				proc.StartInfo.RedirectStandardOutput = true;
+				proc.StartInfo.RedirectStandardError = true;
+				proc.StartInfo.UseShellExecute = false;
+				proc.StartInfo.CreateNoWindow = true;
+				proc.ErrorDataReceived += (object sender, DataReceivedEventArgs e) =>
 				{
 					if (!string.IsNullOrEmpty(e.Data))
 					{
 						Log?.Write(TextLog2.LogLevels.ERROR, e.Data);
 					}
 				};
-				o.OutputDataReceived += (object sender, DataReceivedEventArgs e) =>
+				proc.OutputDataReceived += (object sender, DataReceivedEventArgs e) =>
 				{
 					Log?.Write(e.Data);
 				};
-				o.Start();
+				proc.Start();
 				// Both streams are read asynchronously so that diskpart cannot block on a full
 				// output buffer before WaitForExit returns.
-				o.BeginErrorReadLine();
-				o.BeginOutputReadLine();
-				o.StandardInput.WriteLine("SELECT DISK " + disk.ToString());
+				proc.BeginErrorReadLine();
+				proc.BeginOutputReadLine();
+				proc.StandardInput.WriteLine("SELECT DISK " + disk.ToString());
 				// CLEAN wipes the whole physical disk selected by index, not just the volume
 				// behind driveInfo, so the index must really belong to this drive.
-				o.StandardInput.WriteLine("CLEAN");
+				proc.StandardInput.WriteLine("CLEAN");
 				// Only UEFI media get an explicit size, because they are formatted FAT32; NTFS
 				// media take the whole disk.
 				if (uefi)
 				{
-					o.StandardInput.WriteLine(@"CREATE PARTITION PRIMARY SIZE=" + partitionSize.ToString());
+					proc.StandardInput.WriteLine(@"CREATE PARTITION PRIMARY SIZE=" + partitionSize.ToString());
 				}
 				else
 				{
-					o.StandardInput.WriteLine(@"CREATE PARTITION PRIMARY");
+					proc.StandardInput.WriteLine(@"CREATE PARTITION PRIMARY");
 				}
-				o.StandardInput.WriteLine(@"FORMAT QUICK FS=" + (uefi ? "FAT32" : "NTFS") + " LABEL=\"CALVENIX_WinPE\"");
-				o.StandardInput.WriteLine(@"ACTIVE");
-				o.StandardInput.WriteLine("EXIT");
-				o.WaitForExit();
+				proc.StandardInput.WriteLine(@"FORMAT QUICK FS=" + (uefi ? "FAT32" : "NTFS") + " LABEL=\"CALVENIX_WinPE\"");
+				proc.StandardInput.WriteLine(@"ACTIVE");
+				proc.StandardInput.WriteLine("EXIT");
+				proc.WaitForExit();
 				Log?.Write();
 				// A non-zero diskpart exit code is logged and ends the creation before anything is
 				// copied.
-				if (o.ExitCode == 0)
+				if (proc.ExitCode == 0)
 				{
 					Log?.Write("DISKPART finished successfully.");
 				}
 				else
 				{
-					Log?.Write(TextLog2.LogLevels.ERROR, "DISKPART encountered an error: " + o.ExitCode.ToString());
+					Log?.Write(TextLog2.LogLevels.ERROR, "DISKPART encountered an error: " + proc.ExitCode.ToString());
 					Log?.RestoreIndent();
 					Log?.Write();
 					return false;

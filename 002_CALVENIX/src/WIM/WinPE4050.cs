@@ -259,30 +259,30 @@ namespace CALVENIX.WIM
 
 			ReportProgress(0, 0, true, "Creating .ISO Media");
 
-			using (Process o = new())
+			using (Process proc = new())
 			{
-				o.StartInfo.FileName = @"cmd.exe";
-				o.StartInfo.RedirectStandardInput = true;
-				o.StartInfo.RedirectStandardOutput = true;
-				o.StartInfo.RedirectStandardError = true;
-				o.StartInfo.UseShellExecute = false;
-				o.StartInfo.CreateNoWindow = true;
-				o.Start();
+				proc.StartInfo.FileName = @"cmd.exe";
+				proc.StartInfo.RedirectStandardInput = true;
+				proc.StartInfo.RedirectStandardOutput = true;
+				proc.StartInfo.RedirectStandardError = true;
+				proc.StartInfo.UseShellExecute = false;
+				proc.StartInfo.CreateNoWindow = true;
+				proc.Start();
 				// Output is read as it comes, so the tools never block on a full pipe.
-				o.BeginOutputReadLine();
-				o.BeginErrorReadLine();
-				o.StandardInput.WriteLine(string.Format("\"{0}\"", Path.Combine(WADKDeploymentToolsDI.FullName, "DandISetEnv.bat")));
+				proc.BeginOutputReadLine();
+				proc.BeginErrorReadLine();
+				proc.StandardInput.WriteLine(string.Format("\"{0}\"", Path.Combine(WADKDeploymentToolsDI.FullName, "DandISetEnv.bat")));
 				// /f lets makewinpemedia.cmd overwrite an existing ISO at isoOutputPath without
 				// asking, which matters because standard input is redirected.
-				o.StandardInput.WriteLine(string.Format(@"makewinpemedia.cmd /iso /f ""{0}"" ""{1}""", WinPERootDI.FullName, isoOutputPath));
-				o.StandardInput.WriteLine("exit %ERRORLEVEL%");
+				proc.StandardInput.WriteLine(string.Format(@"makewinpemedia.cmd /iso /f ""{0}"" ""{1}""", WinPERootDI.FullName, isoOutputPath));
+				proc.StandardInput.WriteLine("exit %ERRORLEVEL%");
 				// cmd exits with the code of the media command.
-				o.WaitForExit();
-				if (o.ExitCode != 0)
+				proc.WaitForExit();
+				if (proc.ExitCode != 0)
 				{
 					if (Log != null)
 					{
-						Log.Write(TextLog2.LogLevels.ERROR, "Creating .ISO Media failed: " + o.ExitCode);
+						Log.Write(TextLog2.LogLevels.ERROR, "Creating .ISO Media failed: " + proc.ExitCode);
 						Log.RestoreIndent();
 						Log.Write();
 					}
@@ -365,53 +365,53 @@ namespace CALVENIX.WIM
 				partitionSize = (int)((driveInfo.TotalSize / 1024) / 1024);
 			}
 
-			using (Process o = new())
+			using (Process proc = new())
 			{
-				o.StartInfo.FileName = @"diskpart.exe";
-				o.StartInfo.RedirectStandardInput = true;
-				o.StartInfo.RedirectStandardOutput = true;
-				o.StartInfo.RedirectStandardError = true;
-				o.StartInfo.UseShellExecute = false;
-				o.StartInfo.CreateNoWindow = true;
-				o.ErrorDataReceived += (_, e) =>
+				proc.StartInfo.FileName = @"diskpart.exe";
+				proc.StartInfo.RedirectStandardInput = true;
+				proc.StartInfo.RedirectStandardOutput = true;
+				proc.StartInfo.RedirectStandardError = true;
+				proc.StartInfo.UseShellExecute = false;
+				proc.StartInfo.CreateNoWindow = true;
+				proc.ErrorDataReceived += (_, e) =>
 				{
 					if (!string.IsNullOrEmpty(e.Data))
 					{
 						Log?.Write(TextLog2.LogLevels.ERROR, e.Data);
 					}
 				};
-				o.OutputDataReceived += (_, e) =>
+				proc.OutputDataReceived += (_, e) =>
 				{
 					Log?.Write(e.Data);
 				};
-				o.Start();
-				o.BeginErrorReadLine();
-				o.BeginOutputReadLine();
-				o.StandardInput.WriteLine("SELECT DISK " + disk.ToString());
+				proc.Start();
+				proc.BeginErrorReadLine();
+				proc.BeginOutputReadLine();
+				proc.StandardInput.WriteLine("SELECT DISK " + disk.ToString());
 				// CLEAN erases every partition on the selected disk index before the new partition
 				// is made.
-				o.StandardInput.WriteLine("CLEAN");
+				proc.StandardInput.WriteLine("CLEAN");
 				if (uefi)
 				{
-					o.StandardInput.WriteLine("CREATE PARTITION PRIMARY SIZE=" + partitionSize.ToString());
+					proc.StandardInput.WriteLine("CREATE PARTITION PRIMARY SIZE=" + partitionSize.ToString());
 				}
 				else
 				{
-					o.StandardInput.WriteLine("CREATE PARTITION PRIMARY");
+					proc.StandardInput.WriteLine("CREATE PARTITION PRIMARY");
 				}
-				o.StandardInput.WriteLine("FORMAT QUICK FS=" + (uefi ? "FAT32" : "NTFS") + " LABEL=\"" + "CALVENIX_WinPE" + "\"");
-				o.StandardInput.WriteLine("ACTIVE");
-				o.StandardInput.WriteLine("EXIT");
-				o.WaitForExit();
+				proc.StandardInput.WriteLine("FORMAT QUICK FS=" + (uefi ? "FAT32" : "NTFS") + " LABEL=\"" + "CALVENIX_WinPE" + "\"");
+				proc.StandardInput.WriteLine("ACTIVE");
+				proc.StandardInput.WriteLine("EXIT");
+				proc.WaitForExit();
 				Log?.Write();
 				// A diskpart failure is logged and ends the creation before anything is copied.
-				if (o.ExitCode == 0)
+				if (proc.ExitCode == 0)
 				{
 					Log?.Write("DISKPART finished successfully.");
 				}
 				else
 				{
-					Log?.Write(TextLog2.LogLevels.ERROR, "DISKPART encountered an error: " + o.ExitCode);
+					Log?.Write(TextLog2.LogLevels.ERROR, "DISKPART encountered an error: " + proc.ExitCode);
 					Log?.RestoreIndent();
 					Log?.Write();
 					return false;

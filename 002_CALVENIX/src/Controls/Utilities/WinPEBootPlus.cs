@@ -178,7 +178,7 @@ namespace CALVENIX.Controls.Utilities
             catch (Exception ex)
             {
                 Controller.ReportProgress(0, 0, false, string.Format("Error servicing Windows PE Media: WIM40Base could not be initialized. {0}", ex.Message));
-                Controller.Log?.Write(CyviNo.Log.TextLog2.LogLevels.ERROR, string.Format("Error servicing Windows PE Media: WIM40Base could not be initialized."));
+                Controller.Log?.Write(CyviNo.Log.TextLog2.LogLevels.ERROR, "Error servicing Windows PE Media: WIM40Base could not be initialized.");
                 Controller.Log?.Write(ex);
                 Controller.Log?.DecreaseIndent();
                 return;
@@ -246,7 +246,7 @@ namespace CALVENIX.Controls.Utilities
             List<OperatingSystemGroup> osGroups = new List<OperatingSystemGroup>();
 
             // Only Intel (x86) counts as 32-bit; every other architecture selects an X64 group.
-            bool is32bit = images.FirstOrDefault().Architecture == DismProcessorArchitecture.Intel ? true : false;
+            bool is32bit = images.FirstOrDefault().Architecture == DismProcessorArchitecture.Intel;
 
             int major = images.FirstOrDefault().ProductVersion.Major;
             int minor = images.FirstOrDefault().ProductVersion.Minor;
@@ -312,11 +312,11 @@ namespace CALVENIX.Controls.Utilities
             else
             {
                 // use the database that was selected on the Deployment Settings tab
-                foreach (DriverUdb t in Controller.RepositoryManager.UDBs)
+                foreach (DriverUdb driverUdb in Controller.RepositoryManager.UDBs)
                 {
-                    if (string.Equals(t.Filepath, Controller.CALVENIX5Registry.SelectedUDBPath, StringComparison.OrdinalIgnoreCase) == true)
+                    if (string.Equals(driverUdb.Filepath, Controller.CALVENIX5Registry.SelectedUDBPath, StringComparison.OrdinalIgnoreCase) == true)
                     {
-                        udb = t;
+                        udb = driverUdb;
                     }
                 }
 
