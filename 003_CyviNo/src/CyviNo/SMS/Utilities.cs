@@ -41,7 +41,7 @@ namespace CyviNo.SMS
 		/// <summary>
 		/// Determines if the ConfigMgr console is installed.
 		/// </summary>
-		public static bool ConfigMgr_IsInstalled { get { using(RegistryKey key = ConfigMgr_REGKEY) { return (key == null) ? false : true; } } }
+		public static bool ConfigMgr_IsInstalled { get { using(RegistryKey key = ConfigMgr_REGKEY) { return key != null; } } }
 
 		/// <summary>
 		/// Gets the ConfigMgr console installation directory.
@@ -152,7 +152,7 @@ namespace CyviNo.SMS
 		/// <summary>
 		/// Determines if the primary component of ConfigMgr is installed on this system.
 		/// </summary>
-		public static bool SMS_IsInstalled { get { return (string.IsNullOrEmpty(SMS_FullVersion)) ? false : true; } }
+		public static bool SMS_IsInstalled { get { return !string.IsNullOrEmpty(SMS_FullVersion); } }
 
 		/// <summary>
 		/// Gets the Active Directory domain name for the site server.
@@ -793,7 +793,7 @@ namespace CyviNo.SMS
 			}
 		}
 
-		public static bool MDT_Installed { get { using(RegistryKey key = MDT_REGKEY) { return (key == null) ? false : true; } } }
+		public static bool MDT_Installed { get { using(RegistryKey key = MDT_REGKEY) { return key != null; } } }
 
 		/// <summary>
 		/// Gets a user friendly version string from the version assembly reference data for Microsoft Deployment Toolkit (MDT).

@@ -259,7 +259,7 @@ namespace UIUSMS.MDT
 			// TaskSequenceActionControl_DeploymentConfiguration
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-			this.AutoScaleMode = ((AutoScaleMode)(System.Windows.Forms.AutoScaleMode.Font));
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.Controls.Add(this.panel1);
 			this.Controls.Add(this.pictureBox);
 			this.Controls.Add(this.textBoxAdvancedSwitches);
